@@ -1,0 +1,21 @@
+namespace MITANOR.Models
+{
+	using Privoto.Xamarin.Mvvm;
+	using Entities;
+
+	/// <summary>
+	/// Holds the clinical history text of one case.
+	/// </summary>
+	internal class HistoryModel : BaseModel
+	{
+		public int IdCase { get; set; }
+
+		private string clinicalHistory;
+
+		public string ClinicalHistory
+		{
+			set { base.SetProperty(ref clinicalHistory, value); }
+			get { return clinicalHistory; }
+		}
+	}
+}

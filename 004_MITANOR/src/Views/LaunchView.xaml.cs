@@ -1,0 +1,15 @@
+using MITANOR.Mvvm;
+using MITANOR.ViewModels;
+
+namespace MITANOR.Views
+{
+    public partial class LaunchView : BaseMITANORView
+    {
+        public LaunchView(App App) : base(new LaunchViewModel())
+        {
+            // The App instance reaches the view model only after loading.
+            InitializeComponent();
+            (ViewModel as LaunchViewModel).App = App;
+        }
+    }
+}
