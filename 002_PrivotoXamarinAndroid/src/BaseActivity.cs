@@ -46,9 +46,14 @@ namespace Privoto.Xamarin.Android
     public abstract class BaseActivity<VM> : BaseActivity where VM : BaseViewModel, new()
     {
         /// <summary>
-        /// This hides the base ViewModel rather than overriding it.
+        /// The base ViewModel typed as VM: it reads and writes the base property, which OnStart and
+        /// OnStop call.
         /// </summary>
-        public new VM ViewModel { get; set; }
+        public new VM ViewModel
+        {
+            get { return (VM)base.ViewModel; }
+            set { base.ViewModel = value; }
+        }
 
         public BaseActivity() : base()
         {

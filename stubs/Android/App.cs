@@ -1,0 +1,277 @@
+// Stand-in for Mono.Android's app model (activities and their lifecycle, context, resources, the
+// main thread's looper), Java.Lang, and OneSignal's push SDK (no server).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using Android.Content;
+using Android.Content.PM;
+using Android.Content.Res;
+using Android.OS;
+using Android.Util;
+using Android.Views;
+
+namespace Android
+{
+    public static class Resource
+    {
+        public static class Id
+        {
+            public const int Home = 16908332;
+        }
+    }
+}
+
+namespace Android.Content.Res
+{
+    /// <summary>One fixed phone screen.</summary>
+    public class Resources
+    {
+        public static Resources System { get; } = new Resources();
+        public DisplayMetrics DisplayMetrics { get; } = new DisplayMetrics { Density = 2, ScaledDensity = 2, WidthPixels = 720, HeightPixels = 1280 };
+    }
+}
+
+namespace Android.Content
+{
+    public class Context
+    {
+        public Resources Resources => Resources.System;
+    }
+
+    public class Intent
+    {
+        public Intent(Context packageContext, Type type) { Type = type; }
+        public Type Type { get; }
+    }
+}
+
+namespace Android.Content.PM
+{
+    [Flags]
+    public enum ConfigChanges { Orientation = 0x80, ScreenSize = 0x400 }
+
+    public enum ScreenOrientation { Unspecified = -1, Portrait = 1 }
+}
+
+namespace Android.OS
+{
+    public class Bundle { }
+
+    /// <summary>
+    /// The main thread's message queue: work posted to it (continuations of the app's awaits,
+    /// BeginInvokeOnMainThread) runs on the thread that prepared it, in RunUntilIdle.
+    /// </summary>
+    public sealed class Looper : SynchronizationContext
+    {
+        readonly Queue<Action> queue = new Queue<Action>();
+        readonly object gate = new object();
+        Thread thread;
+        int operations;
+
+        public static Looper MainLooper { get; private set; }
+
+        /// <summary>Runs whenever the queue has drained.</summary>
+        public event Action Idle;
+
+        public bool IsCurrentThread => Thread.CurrentThread == thread;
+
+        public static void PrepareMainLooper()
+        {
+            MainLooper = new Looper { thread = Thread.CurrentThread };
+            SetSynchronizationContext(MainLooper);
+        }
+
+        public override void Post(SendOrPostCallback d, object state)
+        {
+            lock (gate)
+            {
+                queue.Enqueue(() => d(state));
+                Monitor.PulseAll(gate);
+            }
+        }
+
+        public override void Send(SendOrPostCallback d, object state)
+        {
+            if (IsCurrentThread) { d(state); return; }
+            using (var done = new ManualResetEventSlim())
+            {
+                Post(_ => { try { d(state); } finally { done.Set(); } }, null);
+                done.Wait();
+            }
+        }
+
+        public override SynchronizationContext CreateCopy() => this;
+        public override void OperationStarted() => Interlocked.Increment(ref operations);
+
+        public override void OperationCompleted()
+        {
+            Interlocked.Decrement(ref operations);
+            lock (gate) Monitor.PulseAll(gate);
+        }
+
+        /// <summary>
+        /// Runs posted work until the queue is empty and no async void method started on this
+        /// thread is still running; false when the timeout passed first.
+        /// </summary>
+        public bool RunUntilIdle(TimeSpan timeout)
+        {
+            var end = DateTime.UtcNow + timeout;
+            while (true)
+            {
+                Action next = null;
+                lock (gate)
+                {
+                    if (queue.Count > 0)
+                        next = queue.Dequeue();
+                }
+                if (next != null)
+                {
+                    Run(next);
+                    continue;
+                }
+                Run(() => Idle?.Invoke());
+                lock (gate)
+                {
+                    if (queue.Count > 0) continue;
+                    if (operations <= 0) return true;
+                    var left = end - DateTime.UtcNow;
+                    if (left <= TimeSpan.Zero) return false;
+                    Monitor.Wait(gate, left);
+                }
+            }
+        }
+
+        static void Run(Action action)
+        {
+            try
+            {
+                action();
+            }
+            catch (Exception e) when (Java.Lang.Thread.DefaultUncaughtExceptionHandler != null)
+            {
+                Java.Lang.Thread.DefaultUncaughtExceptionHandler.UncaughtException(Java.Lang.Thread.CurrentThread(), Java.Lang.Throwable.FromException(e));
+            }
+        }
+    }
+}
+
+namespace Android.App
+{
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ActivityAttribute : Attribute
+    {
+        public string Label { get; set; }
+        public string Icon { get; set; }
+        public string Theme { get; set; }
+        public bool MainLauncher { get; set; }
+        public ConfigChanges ConfigurationChanges { get; set; }
+        public ScreenOrientation ScreenOrientation { get; set; }
+    }
+
+    public class ActionBar
+    {
+        public bool DisplayShowHomeEnabled, HomeButtonEnabled, DisplayHomeAsUpEnabled;
+        public void SetDisplayShowHomeEnabled(bool value) => DisplayShowHomeEnabled = value;
+        public void SetHomeButtonEnabled(bool value) => HomeButtonEnabled = value;
+        public void SetDisplayHomeAsUpEnabled(bool value) => DisplayHomeAsUpEnabled = value;
+    }
+
+    /// <summary>
+    /// An activity on the stand-in host, which keeps the back stack: StartActivity creates and
+    /// starts the new one over the caller and stops the caller; Finish returns to the caller.
+    /// </summary>
+    public class Activity : Context
+    {
+        static readonly List<Activity> stack = new List<Activity>();
+
+        public static Activity Current => stack.LastOrDefault();
+
+        public ActionBar ActionBar { get; } = new ActionBar();
+
+        public bool IsFinishing { get; private set; }
+
+        /// <summary>Creates, starts and resumes an activity of the type over the current one, which stops.</summary>
+        public static Activity Launch(Type type)
+        {
+            var caller = Current;
+            caller?.OnPause();
+            var activity = (Activity)Activator.CreateInstance(type);
+            stack.Add(activity);
+            activity.OnCreate(null);
+            activity.OnStart();
+            activity.OnResume();
+            caller?.OnStop();
+            return activity;
+        }
+
+        /// <summary>The user leaves the app (home key) or comes back to it.</summary>
+        public static void SendToBackground() { Current?.OnPause(); Current?.OnStop(); }
+        public static void BringToForeground() { Current?.OnStart(); Current?.OnResume(); }
+
+        public void StartActivity(Intent intent) => Launch(intent.Type);
+
+        public void Finish()
+        {
+            int index = stack.IndexOf(this);
+            if (index < 0) return;
+            IsFinishing = true;
+            bool top = index == stack.Count - 1;
+            stack.RemoveAt(index);
+            if (top)
+            {
+                OnPause();
+                Current?.OnStart();
+                Current?.OnResume();
+                OnStop();
+            }
+            OnDestroy();
+        }
+
+        protected internal virtual void OnCreate(Bundle savedInstanceState) { }
+        protected internal virtual void OnStart() { }
+        protected internal virtual void OnResume() { }
+        protected internal virtual void OnPause() { }
+        protected internal virtual void OnStop() { }
+        protected internal virtual void OnDestroy() { }
+        public virtual void OnBackPressed() => Finish();
+        public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
+    }
+}
+
+namespace Java.Lang
+{
+    public class Throwable : Exception
+    {
+        public Throwable(string message, Exception inner) : base(message, inner) { }
+        public static Throwable FromException(Exception e) => e as Throwable ?? new Throwable(e.Message, e);
+    }
+
+    public class Thread
+    {
+        public interface IUncaughtExceptionHandler
+        {
+            void UncaughtException(Thread thread, Throwable ex);
+        }
+
+        public static IUncaughtExceptionHandler DefaultUncaughtExceptionHandler { get; set; }
+        public static Thread CurrentThread() => new Thread();
+    }
+
+    public static class JavaSystem
+    {
+        public static void Gc() => GC.Collect();
+        public static void Exit(int status) => Environment.Exit(status);
+    }
+}
+
+namespace Com.OneSignal
+{
+    /// <summary>The push service: initialising does nothing here.</summary>
+    public class OneSignal
+    {
+        public static OneSignal Current { get; } = new OneSignal();
+        public OneSignal StartInit(string appId) => this;
+        public void EndInit() { }
+    }
+}
