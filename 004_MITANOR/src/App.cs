@@ -64,7 +64,7 @@ namespace MITANOR
 		public void ShowRootPage()
 		{
 			// Go back to the root page
-			MainPage = new RootPage();
+			MainPage = rootPage ?? (rootPage = new RootPage());
 		}
 
 		/// <summary>

@@ -12,14 +12,14 @@ namespace MITANOR
 	/// </summary>
 	public class RootPage : MasterDetailPage
 	{
-		private MenuPage menuPage;
+		private Views.MenuPage menuPage;
 		private List<Page> pages;
 
 		public RootPage()
 		{
 			pages = new List<Page>();
 
-			menuPage = new MenuPage();
+			menuPage = new Views.MenuPage();
 			menuPage.Menu.ItemSelected += Menu_ItemSelected;
 			Master = menuPage;
 			Detail = new CustomNavigationPage(new TabbedView())
@@ -44,8 +44,8 @@ namespace MITANOR
 					pages.Add(Detail);
 				}
 
-				// Reuse page, if it already caused
-				var page = pages.FirstOrDefault(x => x.GetType() == item.TargetType);
+				// Reuse the cached navigation page whose root is the entry's target
+				var page = pages.FirstOrDefault(x => (x as NavigationPage)?.RootPage.GetType() == item.TargetType);
 				if (page != null)
 				{
 					Detail = page;

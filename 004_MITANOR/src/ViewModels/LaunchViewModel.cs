@@ -17,7 +17,8 @@ namespace MITANOR.ViewModels
     class LaunchViewModel : BaseViewModel<LaunchModel>
     {
         #region "private fields"        
-        private const string adres = "https://cms.hospital.example/";        
+        // The content server; MITANOR_CMS_URL points it elsewhere, e.g. at a server on this machine.
+        private static readonly string adres = Environment.GetEnvironmentVariable("MITANOR_CMS_URL") ?? "https://cms.hospital.example/";
 
         private Rootobject rootObject;
         private bool downloadCompleted;

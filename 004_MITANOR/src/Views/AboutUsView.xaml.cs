@@ -8,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace MITANOR.Views
 {
-	[XamlFilePath("Views/AboutUsView.xaml")]
 	public partial class AboutUsView : BaseMITANORView
     {
         /// <summary>

@@ -11,7 +11,6 @@ using Xamarin.Forms.Xaml;
 
 namespace MITANOR.Views
 {
-	[XamlFilePath("Views/CaseView.xaml")]
 	public partial class CaseView : BaseMITANORView
     {
         public CaseView(int idCase)

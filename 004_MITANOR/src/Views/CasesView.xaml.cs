@@ -8,7 +8,6 @@ using MITANOR.Controls;
 
 namespace MITANOR.Views
 {
-	[XamlFilePath("Views/CasesView.xaml")]
 	public partial class CasesView : BaseMITANORView
     {
         /// <summary>

@@ -8,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace MITANOR.Views
 {
-	[XamlFilePath("Views/ContactUsView.xaml")]
 	public partial class ContactUsView : BaseMITANORView
     {
         public ContactUsView() : base(new InfoViewModel(new ContactUsModel()))

@@ -10,7 +10,6 @@ using Xamarin.Forms.Xaml;
 
 namespace MITANOR.Views
 {
-	[XamlFilePath("Views/DiagnosesView.xaml")]
 	public partial class DiagnosesView : BaseMITANORView
     {
         public DiagnosesView()

@@ -9,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace MITANOR.Views
 {
-	[XamlFilePath("Views/DiagnosisView.xaml")]
 	public partial class DiagnosisView : BaseMITANORView
     {
         public DiagnosisView(int idCase)

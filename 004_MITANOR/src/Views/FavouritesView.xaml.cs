@@ -9,7 +9,6 @@ using MITANOR.Entities;
 
 namespace MITANOR.Views
 {
-	[XamlFilePath("Views/FavouritesView.xaml")]
 	public partial class FavouritesView : BaseMITANORView
 	{
 		public FavouritesView ()

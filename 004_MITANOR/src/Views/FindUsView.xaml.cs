@@ -9,7 +9,6 @@ namespace MITANOR.Views
 
 	#pragma warning disable 1591
 
-	[global::Xamarin.Forms.Xaml.XamlFilePathAttribute("Views/FindUsView.xaml")]
 	public partial class FindUsView : global::MITANOR.Mvvm.BaseMITANORView
 	{	
 		/// <summary>

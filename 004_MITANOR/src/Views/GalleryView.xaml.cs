@@ -10,7 +10,6 @@ namespace MITANOR.Views
 
 	#pragma warning disable 1591
 
-	[global::Xamarin.Forms.Xaml.XamlFilePathAttribute("Views/GalleryView.xaml")]
 	public partial class GalleryView : global::MITANOR.Mvvm.BaseMITANORView
 	{	
 		/// <summary>

@@ -9,7 +9,6 @@ namespace MITANOR.Views
 	
 	#pragma warning disable 1591
 
-	[global::Xamarin.Forms.Xaml.XamlFilePathAttribute("Views/LatestView.xaml")]
 	public partial class LatestView : global::MITANOR.Mvvm.BaseMITANORView
 	{	
 		/// <summary>

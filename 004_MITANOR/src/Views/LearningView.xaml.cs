@@ -10,7 +10,6 @@ namespace MITANOR.Views
 
 	#pragma warning disable 1591
 
-	[global::Xamarin.Forms.Xaml.XamlFilePathAttribute("Views/LearningView.xaml")]
 	public partial class LearningView : global::MITANOR.Mvvm.BaseMITANORView
 	{	
 		/// <summary>

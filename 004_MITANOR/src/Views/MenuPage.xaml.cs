@@ -8,7 +8,6 @@ namespace MITANOR.Views
 
 	#pragma warning disable 1591
 
-	[global::Xamarin.Forms.Xaml.XamlFilePathAttribute("Views/MenuPage.xaml")]
 	public partial class MenuPage : ContentPage
 	{	
 		/// <summary>

@@ -7,7 +7,6 @@ namespace MITANOR.Views
 
 	#pragma warning disable 1591
 
-	[global::Xamarin.Forms.Xaml.XamlFilePathAttribute("Views/TabbedView.xaml")]
 	public partial class TabbedView : TabbedPage
 	{
 		public TabbedView ()

@@ -9,7 +9,6 @@ namespace MITANOR.Views
 
 	#pragma warning disable 1591
 
-	[global::Xamarin.Forms.Xaml.XamlFilePathAttribute("Views/UsefulLinksView.xaml")]
 	public partial class UsefulLinksView : global::MITANOR.Mvvm.BaseMITANORView
 	{	
 		public UsefulLinksView () : base(new InfoViewModel(new MITANOR.Models.UsefulLinksModel())) 
