@@ -37,7 +37,7 @@ namespace Example
         {
             base.OnCreate(bundle);
             Forms.Init(this, bundle);
-            LoadApplication(new Application { MainPage = new ExamplePage() });
+            LoadApplication(new Xamarin.Forms.Application { MainPage = new ExamplePage() });
         }
     }
 

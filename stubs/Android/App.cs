@@ -36,7 +36,11 @@ namespace Android.Content
 {
     public class Context
     {
+        public const string ConnectivityService = "connectivity";
+
         public Resources Resources => Resources.System;
+
+        public object GetSystemService(string name) => name == ConnectivityService ? new Android.Net.ConnectivityManager() : null;
     }
 
     public class Intent
@@ -156,8 +160,29 @@ namespace Android.OS
     }
 }
 
+namespace Android.Net
+{
+    public class ConnectivityManager
+    {
+        /// <summary>Whether the phone has a network; the stand-in device switches it.</summary>
+        public static bool NetworkAvailable { get; set; } = true;
+
+        public NetworkInfo ActiveNetworkInfo => NetworkAvailable ? new NetworkInfo() : null;
+    }
+
+    public class NetworkInfo
+    {
+        public bool IsConnected => true;
+    }
+}
+
 namespace Android.App
 {
+    public class Application : Context
+    {
+        public static Context Context { get; } = new Application();
+    }
+
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ActivityAttribute : Attribute
     {

@@ -45,14 +45,26 @@ namespace Xamarin.Forms
         public static void Init(Context activity, Bundle bundle)
         {
             Device.PlatformServices = new AndroidPlatformServices();
+            Device.Info = new PhoneInfo();
+            Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, SystemResources>();
             Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute), typeof(ExportCellAttribute) });
+            Registrar.Registered.Register(typeof(ListView), typeof(ListViewRenderer));
             IsInitialized = true;
         }
 
         class SystemResources : ISystemResourcesProvider
         {
             public IResourceDictionary GetSystemResources() => new ResourceDictionary();
+        }
+
+        /// <summary>The stand-in's one phone screen, upright.</summary>
+        class PhoneInfo : DeviceInfo
+        {
+            static global::Android.Util.DisplayMetrics Metrics => global::Android.Content.Res.Resources.System.DisplayMetrics;
+            public override Size PixelScreenSize => new Size(Metrics.WidthPixels, Metrics.HeightPixels);
+            public override Size ScaledScreenSize => new Size(Metrics.WidthPixels / Metrics.Density, Metrics.HeightPixels / Metrics.Density);
+            public override double ScalingFactor => Metrics.Density;
         }
 
         class NoTicker : Ticker
@@ -83,7 +95,7 @@ namespace Xamarin.Forms
             public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
 
             /// <summary>The phone hands the uri to its maps, dialler, mail or browser app.</summary>
-            public void OpenUriAction(Uri uri) => Console.WriteLine("open " + uri);
+            public void OpenUriAction(Uri uri) => Console.WriteLine("open " + uri.AbsoluteUri);
 
             public void StartTimer(TimeSpan interval, Func<bool> callback)
             {
@@ -181,11 +193,14 @@ namespace Xamarin.Forms.Platform.Android
             foreach (var page in gone)
             {
                 page.SendDisappearing();
-                Platform.GetRenderer(page)?.View.DispatchDetachedFromWindow();
+                var renderer = Platform.GetRenderer(page);
+                renderer?.View.DispatchDetachedFromWindow();
+                Platform.Release(renderer?.View);
             }
+            var metrics = Resources.DisplayMetrics;
             foreach (var page in added)
             {
-                Platform.CreateRendererWithContext(page, this);
+                Platform.LayOut(Platform.CreateRendererWithContext(page, this).View, metrics.WidthPixels, metrics.HeightPixels);
                 page.SendAppearing();
             }
         }
@@ -221,6 +236,24 @@ namespace Xamarin.Forms.Platform.Android
             if (element is Page || element is ListView)
                 return Enumerable.Empty<VisualElement>();
             return ((IElementController)element).LogicalChildren.OfType<VisualElement>();
+        }
+
+        /// <summary>Every view of a shown page fills the screen.</summary>
+        internal static void LayOut(AView view, int width, int height)
+        {
+            view.Layout(0, 0, width, height);
+            if (view is ViewGroup group)
+                for (int i = 0; i < group.ChildCount; i++)
+                    LayOut(group.GetChildAt(i), width, height);
+        }
+
+        /// <summary>The renderers of a page that went let go of their elements.</summary>
+        internal static void Release(AView view)
+        {
+            if (view is ViewGroup group)
+                for (int i = 0; i < group.ChildCount; i++)
+                    Release(group.GetChildAt(i));
+            (view as IVisualElementRenderer)?.SetElement(null);
         }
 
         class DefaultRenderer : VisualElementRenderer<VisualElement>
@@ -327,5 +360,54 @@ namespace Xamarin.Forms.Platform.Android
 
         protected virtual AView GetCellCore(Cell item, AView convertView, ViewGroup parent, Context context)
             => Platform.CreateRendererWithContext(((ViewCell)item).View, context).View;
+    }
+
+    /// <summary>
+    /// Makes a native row for each cell of the list through the cell type's registered renderer,
+    /// handing it the row made before at that index as the view to reuse.
+    /// </summary>
+    public class ListViewRenderer : ViewRenderer<ListView, ViewGroup>
+    {
+        public ListViewRenderer(Context context) : base(context) { }
+
+        public List<(Cell Cell, AView View)> Rows { get; } = new List<(Cell Cell, AView View)>();
+
+        protected override void OnElementChanged(ElementChangedEventArgs<ListView> e)
+        {
+            base.OnElementChanged(e);
+            if (e.OldElement != null)
+                e.OldElement.TemplatedItems.CollectionChanged -= OnItemsChanged;
+            if (e.NewElement == null)
+                return;
+            if (Control == null)
+                SetNativeControl(new ViewGroup(Context));
+            e.NewElement.TemplatedItems.CollectionChanged += OnItemsChanged;
+            UpdateRows();
+        }
+
+        void OnItemsChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e) => UpdateRows();
+
+        void UpdateRows()
+        {
+            if (Looper.MainLooper?.IsCurrentThread == false)
+            {
+                Device.BeginInvokeOnMainThread(UpdateRows);
+                return;
+            }
+            if (Element == null)
+                return;
+            var old = Rows.ToList();
+            Rows.Clear();
+            Control.RemoveAllViews();
+            var cells = Element.TemplatedItems.ToList();
+            for (int i = 0; i < cells.Count; i++)
+            {
+                var type = Registrar.Registered.GetHandlerType(cells[i].GetType());
+                var renderer = type != null ? (ViewCellRenderer)Activator.CreateInstance(type) : cells[i] is ViewCell ? new ViewCellRenderer() : null;
+                var view = renderer?.GetCell(cells[i], i < old.Count ? old[i].View : null, Control, Context) ?? new ViewGroup(Context);
+                Control.AddView(view);
+                Rows.Add((cells[i], view));
+            }
+        }
     }
 }

@@ -48,8 +48,23 @@ namespace Android.Views
         }
 
         public void SetPadding(int left, int top, int right, int bottom) { PaddingLeft = left; PaddingRight = right; }
-        public void Invalidate() { }
-        public void PostInvalidate() { }
+        bool drawPending;
+
+        /// <summary>The screen draws the view again on the main thread's next turn.</summary>
+        public void Invalidate()
+        {
+            if (drawPending || Android.OS.Looper.MainLooper == null) return;
+            drawPending = true;
+            Android.OS.Looper.MainLooper.Post(_ =>
+            {
+                drawPending = false;
+                if (Width <= 0 || Height <= 0) return;
+                using (var frame = Bitmap.CreateBitmap(Width, Height, Bitmap.Config.Argb8888))
+                    Draw(new Canvas(frame));
+            }, null);
+        }
+
+        public void PostInvalidate() => Invalidate();
         public void Draw(Canvas canvas) => OnDraw(canvas);
         public bool DispatchTouchEvent(MotionEvent e) => OnTouchEvent(e);
 

@@ -3,7 +3,6 @@ using Android.Content.PM;
 using Android.OS;
 using Android.Views;
 using Com.OneSignal;
-using SOLRAZO.Managers;
 using Java.Lang;
 using System;
 

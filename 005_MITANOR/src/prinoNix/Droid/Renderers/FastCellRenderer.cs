@@ -8,6 +8,7 @@ using Android.Views;
 using Android.Widget;
 using View = Android.Views.View;
 
+[assembly: ExportRenderer(typeof(FastCell), typeof(prinoNix.Droid.Renderers.FastCellRenderer))]
 namespace prinoNix.Droid.Renderers
 {
 	sealed partial class NativeCell : ViewGroup
