@@ -43,7 +43,7 @@ namespace Tests
 
     public class AndroidLibraryTests
     {
-        public AndroidLibraryTests() => Forms.Init(null, null);
+        public AndroidLibraryTests() => Phone.Init();
 
         [Fact]
         public void ActivityStartAndStopReachTheViewModel()

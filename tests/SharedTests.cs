@@ -14,7 +14,7 @@ namespace Tests
     {
         public SharedPartTests()
         {
-            Forms.Init(null, null);
+            Phone.Init();
             new App();
         }
 

@@ -1,0 +1,99 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using Android.Graphics;
+using Android.Net;
+using MITANOR;
+using MITANOR.Controls;
+using MITANOR.DAOs;
+using MITANOR.Droid;
+using MITANOR.Entities;
+using MITANOR.Views;
+using Xamarin.Forms;
+using Xunit;
+
+namespace Tests
+{
+    public class AppTests
+    {
+        public AppTests() => Phone.Init();
+
+        static DataBase Db => DataBase.Instance;
+
+        static void EditContent(Action<JsonNode, JsonArray> edit)
+        {
+            var cases = JsonNode.Parse(File.ReadAllText(Phone.ContentFile("cases.json")));
+            var removed = JsonNode.Parse(File.ReadAllText(Phone.ContentFile("removed_images.json"))).AsArray();
+            edit(cases, removed);
+            File.WriteAllText(Phone.ContentFile("cases.json"), cases.ToJsonString());
+            File.WriteAllText(Phone.ContentFile("removed_images.json"), removed.ToJsonString());
+        }
+
+        static JsonNode Case(JsonNode content, int id) => content["case_list"].AsArray().Single(c => (int)c["id_case"] == id);
+
+        static void Resume(MainActivity activity)
+        {
+            Android.App.Activity.SendToBackground();
+            Android.App.Activity.BringToForeground();
+            Phone.Settle();
+            Assert.IsType<RootPage>(MainActivity.App.MainPage);
+        }
+
+        [Fact]
+        public void SyncsAtStartAndResumeAndStartsOffline()
+        {
+            var activity = Phone.Start();
+            try
+            {
+                // First sync: everything stored, images saved full and resized to the screen.
+                Assert.IsType<RootPage>(MainActivity.App.MainPage);
+                Assert.Equal(new[] { 3, 12, 25 }, Db.GetCaseItems().Select(c => c.IdCase).OrderBy(id => id));
+                Assert.Equal(new[] { "Lipoma", "Osteosarcoma" }, Db.GetDiagnosisItems().Select(d => d.Title));
+                Assert.Empty(Db.GetUndownloadedImageItems());
+                Assert.Equal(2, Db.GetMarkerItemsByImageId(1).Count());
+                Assert.Equal("Lateral view of the distal femur.", Db.GetCommentItemsByImageId(1).Single().Text);
+                Assert.Equal("2026-03-01 08:00:00", Db.GetLastUpdate());
+                var full = File.ReadAllBytes(Phone.PhoneFile("2.jpg"));
+                var small = File.ReadAllBytes(Phone.PhoneFile("2m.jpg"));
+                Assert.Equal(600, BitmapFactory.DecodeByteArray(full, 0, full.Length).Width);
+                Assert.Equal((720, 960), (BitmapFactory.DecodeByteArray(small, 0, small.Length).Width, BitmapFactory.DecodeByteArray(small, 0, small.Length).Height));
+
+                // Second sync: only what changed since, and a favourite survives its case's update.
+                Db.SetFavouriteCase(12);
+                EditContent((content, removed) =>
+                {
+                    Case(content, 3)["title"] = "Case 3 not sent";
+                    Case(content, 12)["treatment"] = "Updated treatment.";
+                    Case(content, 12)["last_change"] = "2026-04-01 08:00:00";
+                    Case(content, 25)["is_deleted"] = true;
+                    Case(content, 25)["last_change"] = "2026-04-01 08:00:00";
+                    removed.Add(new JsonObject { ["id_image"] = 2, ["removed"] = "2026-04-01 08:00:00" });
+                });
+                Resume(activity);
+                Assert.Null(Db.GetCaseItem(25));
+                Assert.Null(Db.GetImageItem(2));
+                Assert.Equal("Case 3", Db.GetCaseItem(3).Title);
+                Assert.Equal(("Updated treatment.", 1), (Db.GetCaseItem(12).Treatment, Db.GetCaseItem(12).IsFavourite));
+
+                // Offline: the root page with what is stored; back online, the change arrives.
+                EditContent((content, removed) =>
+                {
+                    Case(content, 3)["is_deleted"] = true;
+                    Case(content, 3)["last_change"] = "2026-05-01 08:00:00";
+                });
+                ConnectivityManager.NetworkAvailable = false;
+                Resume(activity);
+                Assert.NotNull(Db.GetCaseItem(3));
+                ConnectivityManager.NetworkAvailable = true;
+                Resume(activity);
+                Assert.Null(Db.GetCaseItem(3));
+            }
+            finally
+            {
+                ConnectivityManager.NetworkAvailable = true;
+                activity.Finish();
+            }
+        }
+    }
+}

@@ -1,0 +1,89 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using Android.OS;
+using MITANOR.Droid;
+using Xamarin.Forms;
+
+namespace Tests
+{
+    /// <summary>
+    /// The app's surroundings for the tests: Forms on the Android stand-in, a phone folder for the
+    /// app's files, and the content server stand-in on a loopback port with its own copy of the
+    /// content.
+    /// </summary>
+    static class Phone
+    {
+        public static readonly string Content;
+        static readonly Process server;
+
+        static Phone()
+        {
+            var repo = Repo();
+            Content = Path.Combine(Path.GetTempPath(), "mitanor-tests-" + Guid.NewGuid().ToString("N"));
+            CopyFolder(Path.Combine(repo, "stubs", "Cms", "content"), Path.Combine(Content, "content"));
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var configuration = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar)).Parent.Name;
+            var cms = Path.Combine(repo, "stubs", "Cms", "bin", configuration, "net10.0", "Cms.dll");
+            server = Process.Start(new ProcessStartInfo("dotnet", $"\"{cms}\" --urls http://127.0.0.1:{port} --content \"{Path.Combine(Content, "content")}\"") { RedirectStandardOutput = true });
+            server.OutputDataReceived += (sender, e) => { };
+            server.BeginOutputReadLine();
+            AppDomain.CurrentDomain.ProcessExit += (sender, e) => server.Kill();
+            var url = $"http://127.0.0.1:{port}/";
+            using (var client = new HttpClient())
+                for (int i = 0; i < 100 && !Answers(client, url); i++)
+                    Thread.Sleep(200);
+
+            Environment.SetEnvironmentVariable("MITANOR_CMS_URL", url);
+            Directory.CreateDirectory(Path.Combine(Content, "phone", "Documents"));
+            Environment.SetEnvironmentVariable("HOME", Path.Combine(Content, "phone"));
+            _ = typeof(MainActivity).Assembly;
+            Forms.Init(null, null);
+        }
+
+        public static void Init() { }
+
+        public static string ContentFile(string name) => Path.Combine(Content, "content", name);
+
+        public static string PhoneFile(string name) => Path.Combine(Content, "phone", "Documents", name);
+
+        /// <summary>Starts the app as the stand-in phone does and lets it settle.</summary>
+        public static MainActivity Start()
+        {
+            Looper.PrepareMainLooper();
+            var activity = (MainActivity)Android.App.Activity.Launch(typeof(MainActivity));
+            // Failures reach the test rather than the app's crash handler, which ends the process.
+            Java.Lang.Thread.DefaultUncaughtExceptionHandler = null;
+            Settle();
+            return activity;
+        }
+
+        public static void Settle() => Looper.MainLooper.RunUntilIdle(TimeSpan.FromMinutes(2));
+
+        static bool Answers(HttpClient client, string url)
+        {
+            try { return client.GetAsync(url + "api/Uploads/1.jpeg").Result.IsSuccessStatusCode; }
+            catch (AggregateException) { return false; }
+        }
+
+        static void CopyFolder(string from, string to)
+        {
+            Directory.CreateDirectory(to);
+            foreach (var file in Directory.GetFiles(from))
+                File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
+            foreach (var folder in Directory.GetDirectories(from))
+                CopyFolder(folder, Path.Combine(to, Path.GetFileName(folder)));
+        }
+
+        static string Repo([CallerFilePath] string path = "") => Path.GetDirectoryName(Path.GetDirectoryName(path));
+    }
+}
