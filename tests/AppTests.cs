@@ -34,9 +34,11 @@ namespace Tests
 
         static void Resume(MainActivity activity)
         {
-            Android.App.Activity.SendToBackground();
-            Android.App.Activity.BringToForeground();
-            Phone.Settle();
+            Phone.OnMainThread(() =>
+            {
+                Android.App.Activity.SendToBackground();
+                Android.App.Activity.BringToForeground();
+            });
             Assert.IsType<RootPage>(MainActivity.App.MainPage);
         }
 
@@ -92,7 +94,7 @@ namespace Tests
             finally
             {
                 ConnectivityManager.NetworkAvailable = true;
-                activity.Finish();
+                Phone.OnMainThread(activity.Finish);
             }
         }
     }

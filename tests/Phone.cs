@@ -59,15 +59,31 @@ namespace Tests
         /// <summary>Starts the app as the stand-in phone does and lets it settle.</summary>
         public static MainActivity Start()
         {
-            Looper.PrepareMainLooper();
-            var activity = (MainActivity)Android.App.Activity.Launch(typeof(MainActivity));
-            // Failures reach the test rather than the app's crash handler, which ends the process.
-            Java.Lang.Thread.DefaultUncaughtExceptionHandler = null;
-            Settle();
+            PrepareLooper();
+            MainActivity activity = null;
+            OnMainThread(() =>
+            {
+                activity = (MainActivity)Android.App.Activity.Launch(typeof(MainActivity));
+                // Failures reach the test rather than the app's crash handler, which ends the process.
+                Java.Lang.Thread.DefaultUncaughtExceptionHandler = null;
+            });
             return activity;
         }
 
-        public static void Settle() => Looper.MainLooper.RunUntilIdle(TimeSpan.FromMinutes(2));
+        /// <summary>A main thread's looper that the test runner's own awaits stay out of.</summary>
+        public static void PrepareLooper()
+        {
+            var runner = SynchronizationContext.Current;
+            Looper.PrepareMainLooper();
+            SynchronizationContext.SetSynchronizationContext(runner);
+        }
+
+        /// <summary>Runs the action on the phone's main thread and lets the app settle.</summary>
+        public static void OnMainThread(Action action)
+        {
+            Looper.MainLooper.Post(_ => action(), null);
+            Looper.MainLooper.RunUntilIdle(TimeSpan.FromMinutes(2));
+        }
 
         static bool Answers(HttpClient client, string url)
         {

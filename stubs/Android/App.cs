@@ -115,12 +115,27 @@ namespace Android.OS
         }
 
         /// <summary>
-        /// Runs posted work until the queue is empty and no async void method started on this
-        /// thread is still running; false when the timeout passed first.
+        /// Runs posted work on the calling thread, which is the main thread meanwhile, until the
+        /// queue is empty and no async void method started on it is still running; false when
+        /// the timeout passed first.
         /// </summary>
         public bool RunUntilIdle(TimeSpan timeout)
         {
-            var end = DateTime.UtcNow + timeout;
+            var previous = Current;
+            thread = Thread.CurrentThread;
+            SetSynchronizationContext(this);
+            try
+            {
+                return Pump(DateTime.UtcNow + timeout);
+            }
+            finally
+            {
+                SetSynchronizationContext(previous);
+            }
+        }
+
+        bool Pump(DateTime end)
+        {
             while (true)
             {
                 Action next = null;
