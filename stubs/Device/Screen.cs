@@ -165,7 +165,8 @@ namespace Device
             for (int i = 0; i < renderer.Rows.Count; i++)
             {
                 var (cell, view) = renderer.Rows[i];
-                var text = cell is TextCell textCell ? textCell.Text : string.Join(" · ", Texts(view));
+                var parts = cell is TextCell textCell ? new List<string> { textCell.Text } : Texts(view).ToList();
+                var text = parts.Count > 0 && parts.All(p => p.StartsWith("[")) ? $"image {++images}: " + string.Join(" ", parts).Trim('[', ']') : string.Join(" · ", parts);
                 int index = i;
                 lines.Add("row: " + text);
                 targets.Add((text, () => list.NotifyRowTapped(index, cell)));
