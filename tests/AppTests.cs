@@ -32,14 +32,16 @@ namespace Tests
 
         static JsonNode Case(JsonNode content, int id) => content["case_list"].AsArray().Single(c => (int)c["id_case"] == id);
 
+        /// <summary>A resume syncs at the launch view, then returns to the same root page.</summary>
         static void Resume(MainActivity activity)
         {
+            var root = MainActivity.App.MainPage;
             Phone.OnMainThread(() =>
             {
                 Android.App.Activity.SendToBackground();
                 Android.App.Activity.BringToForeground();
             });
-            Assert.IsType<RootPage>(MainActivity.App.MainPage);
+            Assert.Same(root, MainActivity.App.MainPage);
         }
 
         [Fact]

@@ -95,16 +95,6 @@ namespace Android.OS
             }
         }
 
-        public override void Send(SendOrPostCallback d, object state)
-        {
-            if (IsCurrentThread) { d(state); return; }
-            using (var done = new ManualResetEventSlim())
-            {
-                Post(_ => { try { d(state); } finally { done.Set(); } }, null);
-                done.Wait();
-            }
-        }
-
         public override SynchronizationContext CreateCopy() => this;
         public override void OperationStarted() => Interlocked.Increment(ref operations);
 
@@ -204,17 +194,15 @@ namespace Android.App
         public string Label { get; set; }
         public string Icon { get; set; }
         public string Theme { get; set; }
-        public bool MainLauncher { get; set; }
         public ConfigChanges ConfigurationChanges { get; set; }
         public ScreenOrientation ScreenOrientation { get; set; }
     }
 
     public class ActionBar
     {
-        public bool DisplayShowHomeEnabled, HomeButtonEnabled, DisplayHomeAsUpEnabled;
-        public void SetDisplayShowHomeEnabled(bool value) => DisplayShowHomeEnabled = value;
-        public void SetHomeButtonEnabled(bool value) => HomeButtonEnabled = value;
-        public void SetDisplayHomeAsUpEnabled(bool value) => DisplayHomeAsUpEnabled = value;
+        public void SetDisplayShowHomeEnabled(bool value) { }
+        public void SetHomeButtonEnabled(bool value) { }
+        public void SetDisplayHomeAsUpEnabled(bool value) { }
     }
 
     /// <summary>
@@ -228,8 +216,6 @@ namespace Android.App
         public static Activity Current => stack.LastOrDefault();
 
         public ActionBar ActionBar { get; } = new ActionBar();
-
-        public bool IsFinishing { get; private set; }
 
         /// <summary>Creates, starts and resumes an activity of the type over the current one, which stops.</summary>
         public static Activity Launch(Type type)
@@ -255,7 +241,6 @@ namespace Android.App
         {
             int index = stack.IndexOf(this);
             if (index < 0) return;
-            IsFinishing = true;
             bool top = index == stack.Count - 1;
             stack.RemoveAt(index);
             if (top)

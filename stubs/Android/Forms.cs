@@ -32,25 +32,16 @@ namespace Xamarin.Forms
         public ExportRendererAttribute(Type handler, Type target) : base(handler, target) { }
     }
 
-    [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
-    public sealed class ExportCellAttribute : HandlerAttribute
-    {
-        public ExportCellAttribute(Type handler, Type target) : base(handler, target) { }
-    }
-
     public static class Forms
     {
-        public static bool IsInitialized { get; private set; }
-
         public static void Init(Context activity, Bundle bundle)
         {
             Device.PlatformServices = new AndroidPlatformServices();
             Device.Info = new PhoneInfo();
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, SystemResources>();
-            Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute), typeof(ExportCellAttribute) });
+            Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
             Registrar.Registered.Register(typeof(ListView), typeof(ListViewRenderer));
-            IsInitialized = true;
         }
 
         class SystemResources : ISystemResourcesProvider

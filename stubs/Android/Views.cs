@@ -29,9 +29,6 @@ namespace Android.Views
         public Resources Resources => Context?.Resources ?? Resources.System;
         public int Width { get; private set; }
         public int Height { get; private set; }
-        public int PaddingLeft { get; private set; }
-        public int PaddingRight { get; private set; }
-        public ViewGroup Parent { get; internal set; }
 
         public View(Context context) { Context = context; }
         public View(Context context, IAttributeSet attrs) : this(context) { }
@@ -47,7 +44,7 @@ namespace Android.Views
             OnLayout(changed, left, top, right, bottom);
         }
 
-        public void SetPadding(int left, int top, int right, int bottom) { PaddingLeft = left; PaddingRight = right; }
+        public void SetPadding(int left, int top, int right, int bottom) { }
         bool drawPending;
 
         /// <summary>The screen draws the view again on the main thread's next turn.</summary>
@@ -83,7 +80,7 @@ namespace Android.Views
         public ViewGroup(Context context) : base(context) { }
         public int ChildCount => children.Count;
         public View GetChildAt(int index) => children[index];
-        public void AddView(View child) { children.Add(child); child.Parent = this; }
+        public void AddView(View child) => children.Add(child);
         public void RemoveAllViews() => children.Clear();
 
         public override void DispatchDetachedFromWindow()
