@@ -37,7 +37,11 @@ namespace Tests
             server = Process.Start(new ProcessStartInfo("dotnet", $"\"{cms}\" --urls http://127.0.0.1:{port} --content \"{Path.Combine(Content, "content")}\"") { RedirectStandardOutput = true });
             server.OutputDataReceived += (sender, e) => { };
             server.BeginOutputReadLine();
-            AppDomain.CurrentDomain.ProcessExit += (sender, e) => server.Kill();
+            AppDomain.CurrentDomain.ProcessExit += (sender, e) =>
+            {
+                server.Kill();
+                Directory.Delete(Content, true);
+            };
             var url = $"http://127.0.0.1:{port}/";
             using (var client = new HttpClient())
                 for (int i = 0; i < 100 && !Answers(client, url); i++)
