@@ -207,7 +207,7 @@ namespace Device
             var item = zoom.SelectedIndex >= 0 && zoom.SelectedIndex < count ? zoom.ItemsSource[zoom.SelectedIndex] : null;
             var markers = Property(item, "MarkersSource") as IEnumerable<ImageMarker> ?? new ImageMarker[0];
             var active = markers.FirstOrDefault(m => m.Active);
-            var view = Platform.GetRenderer(zoom)?.View is ViewGroup group && group.ChildCount > 0 ? group.GetChildAt(0) : null;
+            var view = NativeView(zoom);
             lines.Add($"zoom image: {zoom.SelectedIndex + 1} of {count}, {(Property(item, "ImageData") != null ? "full image" : "preview")}"
                 + $", markers {(true.Equals(Property(item, "DrawMarkers")) ? "shown" : "hidden")}"
                 + (true.Equals(Property(view, "IsZoomed")) ? ", zoomed" : "")
@@ -250,11 +250,11 @@ namespace Device
         static ZoomImage ZoomElement() => Descendants(Activity.ShownPages.Last()).OfType<ZoomImage>().FirstOrDefault()
             ?? throw new InvalidOperationException("no zoomable image on screen");
 
-        static AView ZoomView()
-        {
-            var renderer = Platform.GetRenderer(ZoomElement());
-            return renderer?.View is ViewGroup group && group.ChildCount > 0 ? group.GetChildAt(0) : throw new InvalidOperationException("the zoomable image has no view");
-        }
+        /// <summary>The native view the zoom image's renderer hosts; null before it has one.</summary>
+        static AView NativeView(ZoomImage zoom)
+            => Platform.GetRenderer(zoom)?.View is ViewGroup group && group.ChildCount > 0 ? group.GetChildAt(0) : null;
+
+        static AView ZoomView() => NativeView(ZoomElement()) ?? throw new InvalidOperationException("the zoomable image has no view");
 
         static void Send(AView view, MotionEventActions action, params PointF[] fingers) => view.DispatchTouchEvent(new MotionEvent(action, fingers));
 
