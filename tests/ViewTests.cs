@@ -24,6 +24,7 @@ namespace Tests
         readonly Context context = new Context();
         readonly CaseImageItem[] items;
         readonly ZoomImage element;
+        AView renderer;
         ZoomableImageView view;
 
         public ViewTests()
@@ -38,8 +39,9 @@ namespace Tests
             element = new ZoomImage { ItemsSource = items, SelectedIndex = 0 };
             Phone.OnMainThread(() =>
             {
-                var renderer = Platform.CreateRendererWithContext(element, context);
-                view = (ZoomableImageView)((ViewGroup)renderer.View).GetChildAt(0);
+                renderer = Platform.CreateRendererWithContext(element, context).View;
+                renderer.Layout(0, 0, 720, 1280);
+                view = (ZoomableImageView)((ViewGroup)renderer).GetChildAt(0);
                 view.Layout(0, 0, 720, 1280);
                 items[0].DrawMarkers = true;
             });
@@ -48,7 +50,7 @@ namespace Tests
         void Send(params MotionEvent[] events) => Phone.OnMainThread(() =>
         {
             foreach (var e in events)
-                view.DispatchTouchEvent(e);
+                renderer.DispatchTouchEvent(e);
         });
 
         static byte[] Jpeg(int width, int height)
@@ -133,6 +135,23 @@ namespace Tests
             Drag(-200000);
             Assert.Equal(720 - 0.3f * width, Marker(0, 1).LastPositionX, 0);
             Assert.True(view.IsTouchingRightBorder && !view.IsTouchingLeftBorder);
+        }
+
+        [Fact]
+        public void DragsTheImageCannotPanTurnItInsideTheImages()
+        {
+            Drag(-300);
+            Assert.Equal(1, element.SelectedIndex);
+            Drag(-300);
+            Assert.Equal(1, element.SelectedIndex);
+            Drag(300);
+            Assert.Equal(0, element.SelectedIndex);
+
+            Pinch(10);
+            var zoomed = Marker(0, 0).LastPositionX;
+            Drag(-300);
+            Assert.Equal(0, element.SelectedIndex);
+            Assert.Equal(zoomed - 300, Marker(0, 0).LastPositionX, 0);
         }
 
         [Fact]

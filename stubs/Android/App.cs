@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using Android.Content;
 using Android.Content.PM;
@@ -29,6 +30,15 @@ namespace Android.Content.Res
     {
         public static Resources System { get; } = new Resources();
         public DisplayMetrics DisplayMetrics { get; } = new DisplayMetrics { Density = 2, ScaledDensity = 2, WidthPixels = 720, HeightPixels = 1280 };
+
+        /// <summary>The app's drawables: the constants of its Resource.Drawable class.</summary>
+        internal static IEnumerable<FieldInfo> Drawables => AppDomain.CurrentDomain.GetAssemblies()
+            .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException) { return Type.EmptyTypes; } })
+            .Where(t => t.Name == "Drawable" && t.DeclaringType?.Name == "Resource")
+            .SelectMany(t => t.GetFields()).Where(f => f.IsLiteral);
+
+        /// <summary>The name of the app's drawable with that id.</summary>
+        public string GetResourceEntryName(int resid) => Drawables.First(f => (int)f.GetRawConstantValue() == resid).Name;
     }
 }
 
@@ -203,6 +213,10 @@ namespace Android.App
         public void SetDisplayShowHomeEnabled(bool value) { }
         public void SetHomeButtonEnabled(bool value) { }
         public void SetDisplayHomeAsUpEnabled(bool value) { }
+
+        /// <summary>The drawable id of the icon shown, as set; the stand-in phone reads it.</summary>
+        public int Icon { get; private set; }
+        public void SetIcon(int resId) => Icon = resId;
     }
 
     /// <summary>

@@ -1,7 +1,7 @@
 // Stand-in for Xamarin.Forms' Android platform: Forms.Init, the application activity that shows
-// the app's pages, and the renderer bases. Pages get Appearing and Disappearing as they are
-// shown and hidden, and each shown page gets a renderer tree (registered renderers where an
-// element's type has one).
+// the app's pages, the renderer bases and the lookup of drawables by name. Pages get Appearing
+// and Disappearing as they are shown and hidden, and each shown page gets a renderer tree
+// (registered renderers where an element's type has one).
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -311,6 +311,18 @@ namespace Xamarin.Forms.Platform.Android
     public class PageRenderer : VisualElementRenderer<Page>
     {
         public PageRenderer(Context context) : base(context) { }
+    }
+
+    public class NavigationRenderer : VisualElementRenderer<NavigationPage>
+    {
+        public NavigationRenderer(Context context) : base(context) { }
+    }
+
+    public static class ResourceManager
+    {
+        /// <summary>The id of the app's drawable that an image file's name names; 0 for none.</summary>
+        public static int GetDrawableByName(string name)
+            => (int?)global::Android.Content.Res.Resources.Drawables.FirstOrDefault(f => f.Name == Path.GetFileNameWithoutExtension(name))?.GetRawConstantValue() ?? 0;
     }
 
     /// <summary>Shows the image's stream source as a bitmap in an ImageView.</summary>

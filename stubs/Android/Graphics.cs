@@ -1,8 +1,6 @@
 // Stand-in for Mono.Android's Android.Graphics: bitmaps, canvas and paint hand on to SkiaSharp.
 using System;
 using System.IO;
-using System.Linq;
-using System.Reflection;
 using System.Threading.Tasks;
 using Android.Content;
 using Android.Content.Res;
@@ -147,10 +145,7 @@ namespace Android.Support.V4.Content
         /// </summary>
         public static Drawable GetDrawable(Context context, int id)
         {
-            var name = AppDomain.CurrentDomain.GetAssemblies()
-                .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException) { return Type.EmptyTypes; } })
-                .Where(t => t.Name == "Drawable" && t.DeclaringType?.Name == "Resource")
-                .SelectMany(t => t.GetFields()).First(f => f.IsLiteral && (int)f.GetRawConstantValue() == id).Name;
+            var name = context.Resources.GetResourceEntryName(id);
             var bytes = File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "Resources", "drawable", name + ".png"));
             return new BitmapDrawable(context.Resources, BitmapFactory.DecodeByteArray(bytes, 0, bytes.Length));
         }

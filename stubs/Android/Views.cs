@@ -1,5 +1,6 @@
 // Stand-in for Mono.Android's Android.Views and Android.Widget: views with size, layout, drawing,
-// touch and detach, and a scale gesture detector worked out from two pointers.
+// touch (dispatched through view groups) and detach, and a scale gesture detector worked out from
+// two pointers.
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -63,7 +64,7 @@ namespace Android.Views
 
         public void PostInvalidate() => Invalidate();
         public void Draw(Canvas canvas) => OnDraw(canvas);
-        public bool DispatchTouchEvent(MotionEvent e) => OnTouchEvent(e);
+        public virtual bool DispatchTouchEvent(MotionEvent e) => OnTouchEvent(e);
 
         public virtual void DispatchDetachedFromWindow() => OnDetachedFromWindow();
 
@@ -82,6 +83,39 @@ namespace Android.Views
         public View GetChildAt(int index) => children[index];
         public void AddView(View child) => children.Add(child);
         public void RemoveAllViews() => children.Clear();
+
+        View touchTarget;
+
+        /// <summary>
+        /// As on Android: a down goes to the top child under the finger that takes it (each child
+        /// of the stand-in sits at its parent's origin), and the rest of the gesture to that
+        /// child, while OnInterceptTouchEvent sees each event; once it returns true the child gets
+        /// Cancel and the rest of the gesture goes to OnTouchEvent, as do gestures no child took.
+        /// </summary>
+        public override bool DispatchTouchEvent(MotionEvent e)
+        {
+            var action = e.Action & MotionEventActions.Mask;
+            if (action == MotionEventActions.Down)
+            {
+                touchTarget = null;
+                if (!OnInterceptTouchEvent(e))
+                    for (int i = children.Count - 1; i >= 0 && touchTarget == null; i--)
+                        if (new Rect(0, 0, children[i].Width, children[i].Height).Contains((int)e.GetX(), (int)e.GetY()) && children[i].DispatchTouchEvent(e))
+                            touchTarget = children[i];
+                return touchTarget != null || OnTouchEvent(e);
+            }
+            var target = touchTarget;
+            if (target == null)
+                return OnTouchEvent(e);
+            if (action == MotionEventActions.Up || action == MotionEventActions.Cancel)
+                touchTarget = null;
+            if (!OnInterceptTouchEvent(e))
+                return target.DispatchTouchEvent(e);
+            touchTarget = null;
+            return target.DispatchTouchEvent(new MotionEvent(MotionEventActions.Cancel, new PointF(e.GetX(), e.GetY())));
+        }
+
+        public virtual bool OnInterceptTouchEvent(MotionEvent e) => false;
 
         public override void DispatchDetachedFromWindow()
         {

@@ -84,8 +84,8 @@ namespace Device
             var pages = Activity.ShownPages;
             var page = pages.Last();
             lines.Add($"page: {page.GetType().Name} \"{page.Title}\"");
-            if (pages.OfType<CustomNavigationPage>().LastOrDefault() is CustomNavigationPage navigation)
-                lines.Add("action bar icon: " + navigation.IconPath);
+            if (Activity.ActionBar.Icon != 0)
+                lines.Add("action bar icon: " + Activity.Resources.GetResourceEntryName(Activity.ActionBar.Icon));
 
             var items = pages.SelectMany(p => p.ToolbarItems).ToList();
             if (items.Count > 0)
@@ -256,12 +256,15 @@ namespace Device
 
         static AView ZoomView() => NativeView(ZoomElement()) ?? throw new InvalidOperationException("the zoomable image has no view");
 
+        /// <summary>The top view under the finger: the zoom image's renderer, which hands touches on.</summary>
+        static AView ZoomTarget() => Platform.GetRenderer(ZoomElement())?.View ?? throw new InvalidOperationException("the zoomable image has no view");
+
         static void Send(AView view, MotionEventActions action, params PointF[] fingers) => view.DispatchTouchEvent(new MotionEvent(action, fingers));
 
         static void Touch(string at)
         {
             var xy = at.Split(' ').Select(float.Parse).ToArray();
-            var view = ZoomView();
+            var view = ZoomTarget();
             Send(view, MotionEventActions.Down, new PointF(xy[0], xy[1]));
             Send(view, MotionEventActions.Up, new PointF(xy[0], xy[1]));
         }
@@ -269,7 +272,7 @@ namespace Device
         /// <summary>Two fingers 100 px apart about the centre spread (or close) to F times that.</summary>
         static void Pinch(float factor)
         {
-            var view = ZoomView();
+            var view = ZoomTarget();
             float cx = view.Width / 2f, cy = view.Height / 2f, span = 100;
             PointF[] Fingers(float s) => new[] { new PointF(cx - s / 2, cy), new PointF(cx + s / 2, cy) };
             var second = (MotionEventActions)(1 << (int)MotionEventActions.PointerIndexShift);
@@ -284,17 +287,22 @@ namespace Device
         static void Drag(string by)
         {
             var d = by.Split(' ').Select(float.Parse).ToArray();
-            var view = ZoomView();
-            float x = view.Width / 2f, y = view.Height / 2f;
+            var view = ZoomTarget();
+            Stroke(view, view.Width / 2f, view.Height / 2f, d[0], d[1]);
+        }
+
+        /// <summary>One finger down at X Y, moved by DX DY in ten steps, and up.</summary>
+        static void Stroke(AView view, float x, float y, float dx, float dy)
+        {
             Send(view, MotionEventActions.Down, new PointF(x, y));
             for (int step = 1; step <= 10; step++)
-                Send(view, MotionEventActions.Move, new PointF(x + d[0] * step / 10, y + d[1] * step / 10));
-            Send(view, MotionEventActions.Up, new PointF(x + d[0], y + d[1]));
+                Send(view, MotionEventActions.Move, new PointF(x + dx * step / 10, y + dy * step / 10));
+            Send(view, MotionEventActions.Up, new PointF(x + dx, y + dy));
         }
 
         /// <summary>
-        /// A swipe turns the carousel of the page, or the zoom page's pager when its image
-        /// touches its border; a zoomed image is panned instead.
+        /// A swipe turns the carousel of the page; on the zoom page it is a one-finger drag across
+        /// most of the zoomable image's width, right to left for a swipe left.
         /// </summary>
         static void Swipe(int by)
         {
@@ -302,17 +310,14 @@ namespace Device
             var carousel = Descendants(page).OfType<CarouselView>().FirstOrDefault(c => c.IsVisible);
             if (carousel != null)
             {
-                var count = (carousel.ItemsSource ?? new object[0]).Cast<object>().Count();
-                carousel.Position = Math.Max(0, Math.Min(count - 1, carousel.Position + by));
+                var items = (carousel.ItemsSource ?? new object[0]).Cast<object>().ToList();
+                carousel.Position = Math.Max(0, Math.Min(items.Count - 1, carousel.Position + by));
+                // As Forms' Android renderer does when a finger scrolls it: the item shown follows.
+                carousel.CurrentItem = items.ElementAtOrDefault(carousel.Position);
                 return;
             }
-            var zoom = ZoomElement();
-            if (!true.Equals(Property(ZoomView(), "IsTouchingBorder")))
-            {
-                Drag($"{-by * ZoomView().Width / 2} 0");
-                return;
-            }
-            zoom.SelectedIndex = Math.Max(0, Math.Min((zoom.ItemsSource?.Count ?? 1) - 1, zoom.SelectedIndex + by));
+            var view = ZoomTarget();
+            Stroke(view, view.Width * (by > 0 ? 0.9f : 0.1f), view.Height / 2f, -by * view.Width * 0.8f, 0);
         }
 
         static void Shot(string file)
