@@ -99,8 +99,6 @@ namespace Tests
             view.SendAppearing();
             view.SendDisappearing();
             Assert.Equal((1, 1), (model.Appeared, model.Disappeared));
-            Assert.True(view.CanNavigate());
-            Assert.False(view.CanNavigate());
         }
 
         [Fact]

@@ -44,6 +44,95 @@ namespace Tests
             Assert.Same(root, MainActivity.App.MainPage);
         }
 
+        /// <summary>Starts the app, runs the test on it through the phone, and closes the app.</summary>
+        static void OnPhone(Action test)
+        {
+            var activity = Phone.Start();
+            try
+            {
+                test();
+            }
+            finally
+            {
+                Phone.OnMainThread(activity.Finish);
+            }
+        }
+
+        /// <summary>The screen after the commands.</summary>
+        static string[] Show(params string[] commands) => Phone.Run(commands.Append("show").ToArray());
+
+        static string[] Rows(params string[] commands) => Show(commands).Where(line => line.StartsWith("row: ")).ToArray();
+
+        [Fact]
+        public void SearchListsTheCasesWhoseTitleOrTagHoldsTheTextAndOpensTheChosenOne()
+        {
+            OnPhone(() =>
+            {
+                Assert.Equal(new[] { "row: Case 3", "row: Case 12" }, Rows("tap Search", "type BONE"));
+                Assert.Equal(new[] { "row: Case 25" }, Rows("type SE 25"));
+                Assert.Empty(Rows("type femur"));
+                Assert.Equal("page: CaseView \"Case 3\"", Show("type KNEE", "tap Case 3")[0]);
+            });
+        }
+
+        [Fact]
+        public void FavouriteItemTogglesTheStoredFlagAndFavouritesListsExactlyThose()
+        {
+            OnPhone(() =>
+            {
+                try
+                {
+                    Assert.Contains("toolbar: Search | Favourite (ic_favourite_selected.png)", Show("tap Cases", "tap Case 12", "tap Favourite"));
+                    Assert.Equal(1, Db.GetCaseItem(12).IsFavourite);
+                    Phone.Run("back", "tap Case 3");
+                    // Set elsewhere since the page opened: the item unsets it.
+                    Db.SetFavouriteCase(3);
+                    Assert.Contains("toolbar: Search | Favourite (ic_favourite.png)", Show("tap Favourite"));
+                    Assert.Equal(0, Db.GetCaseItem(3).IsFavourite);
+                    Assert.Equal(new[] { "row: Case 12" }, Rows("back", "tap Favourites"));
+                }
+                finally
+                {
+                    Db.SetNonFavouriteCase(3);
+                    Db.SetNonFavouriteCase(12);
+                }
+            });
+        }
+
+        [Fact]
+        public void DiagnosisListsItsCasesInTheCaseListsOrderOrOpensItsOnlyCase()
+        {
+            OnPhone(() =>
+            {
+                var screen = Show("tap Diagnoses", "tap Osteosarcoma");
+                Assert.Equal("page: CasesView \"Cases\"", screen[0]);
+                Assert.Equal(new[] { "row: Case 12 · 15/01/26", "row: Case 3 · 02/11/25" }, screen.Where(line => line.StartsWith("row: ")));
+                Assert.Equal("page: CaseView \"Case 25\"", Show("back", "tap Lipoma")[0]);
+            });
+        }
+
+        [Fact]
+        public void ActionBarShowsTheArrowOnAPushedCaseAndTheMenuIconBack()
+        {
+            OnPhone(() =>
+            {
+                Assert.Contains("action bar icon: ic_arrow", Show("tap Cases", "tap Case 3"));
+                Assert.Contains("action bar icon: ic_hamburger", Show("back"));
+            });
+        }
+
+        [Fact]
+        public void GalleryTileAndCarouselOpenTheZoomPageOnTheirImageAndSwipesTurnIt()
+        {
+            OnPhone(() =>
+            {
+                Assert.Contains(Show("tap Cases", "tap Case 3", "tap Radiology", "tap image 2"), line => line.StartsWith("zoom image: 2 of 3, full image"));
+                Assert.Contains(Show("back", "back", "swipe left", "tap carousel"), line => line.StartsWith("zoom image: 2 of 4, full image"));
+                Assert.Contains(Show("swipe left"), line => line.StartsWith("zoom image: 3 of 4, full image"));
+                Assert.Contains(Show("swipe right"), line => line.StartsWith("zoom image: 2 of 4, full image"));
+            });
+        }
+
         [Fact]
         public void SyncsAtStartAndResumeAndStartsOffline()
         {
@@ -95,7 +184,11 @@ namespace Tests
             }
             finally
             {
+                // The next start syncs the repository's content in full again.
                 ConnectivityManager.NetworkAvailable = true;
+                Phone.RestoreContent();
+                Db.UpdateLastUpdate(null);
+                Db.SetNonFavouriteCase(12);
                 Phone.OnMainThread(activity.Finish);
             }
         }

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using MITANOR;
 using MITANOR.DAOs;
 using MITANOR.Entities;
+using MITANOR.Interfaces;
 using MITANOR.Views;
 using Xamarin.Forms;
 using Xunit;
@@ -73,20 +73,25 @@ namespace Tests
         public void ResyncedMarkerIsUpdatedNotAddedAgain()
         {
             var marker = new MarkerData { IdImage = 9004, Title = "first", PositionX = 0.25, PositionY = 0.5 };
-            ImageDAO.SaveMarkerItem(marker.ToItem());
-            marker.Title = "renamed";
-            ImageDAO.SaveMarkerItem(marker.ToItem());
-            var stored = Db.GetMarkerItemsByImageId(9004).ToList();
-            Assert.Equal("renamed", stored.Single().Title);
+            try
+            {
+                ImageDAO.SaveMarkerItem(marker.ToItem());
+                marker.Title = "renamed";
+                ImageDAO.SaveMarkerItem(marker.ToItem());
+                var stored = Db.GetMarkerItemsByImageId(9004).ToList();
+                Assert.Equal("renamed", stored.Single().Title);
+            }
+            finally
+            {
+                using (var connection = DependencyService.Get<ISQLite>().GetConnection())
+                    connection.Execute("DELETE FROM [MarkerItem] WHERE [IdImage] = ?", 9004);
+            }
         }
 
         [Fact]
         public void InfoPagesOpenMapDiallerMailAndLinks()
         {
-            var output = new StringWriter();
-            var console = Console.Out;
-            Console.SetOut(output);
-            try
+            var output = Phone.Printed(() =>
             {
                 var contact = new ContactUsView();
                 foreach (var name in new[] { "Address", "PhoneNr", "Email1" })
@@ -96,18 +101,14 @@ namespace Tests
                 }
                 var links = new UsefulLinksView().FindByName<Label>("Lbl3");
                 links.GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(links);
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
+            });
             Assert.Equal(new[]
             {
                 "open geo:0,0?q=1%20Example%20Road,%20Sampletown%20AB1%202CD()",
                 "open tel:01234567890",
                 "open mailto:enquiries@hospital.example",
                 "open http://www.pathsoc.org/",
-            }, output.ToString().Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries));
+            }, output);
         }
 
         [Fact]

@@ -22,12 +22,13 @@ namespace Tests
     {
         public static readonly string Content;
         static readonly Process server;
+        static Device.Screen screen;
 
         static Phone()
         {
             var repo = Repo();
             Content = Path.Combine(Path.GetTempPath(), "mitanor-tests-" + Guid.NewGuid().ToString("N"));
-            CopyFolder(Path.Combine(repo, "stubs", "Cms", "content"), Path.Combine(Content, "content"));
+            RestoreContent();
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
@@ -60,10 +61,15 @@ namespace Tests
 
         public static string PhoneFile(string name) => Path.Combine(Content, "phone", "Documents", name);
 
-        /// <summary>Starts the app as the stand-in phone does and lets it settle.</summary>
+        /// <summary>Puts the server's content back as the repository has it.</summary>
+        public static void RestoreContent() => CopyFolder(Path.Combine(Repo(), "stubs", "Cms", "content"), Path.Combine(Content, "content"));
+
+        /// <summary>Starts the app in a new process as the stand-in phone does and lets it settle.</summary>
         public static MainActivity Start()
         {
             PrepareLooper();
+            MainActivity.App = null;
+            screen = new Device.Screen();
             MainActivity activity = null;
             OnMainThread(() =>
             {
@@ -89,6 +95,29 @@ namespace Tests
             Looper.MainLooper.RunUntilIdle(TimeSpan.FromMinutes(2));
         }
 
+        /// <summary>The stand-in phone's commands (see README) on the started app; gives what they print.</summary>
+        public static string[] Run(params string[] commands) => Printed(() =>
+        {
+            foreach (var command in commands)
+                OnMainThread(() => screen.Run(command));
+        });
+
+        public static string[] Printed(Action action)
+        {
+            var output = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(output);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            return output.ToString().Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries);
+        }
+
         static bool Answers(HttpClient client, string url)
         {
             try { return client.GetAsync(url + "api/Uploads/1.jpeg").Result.IsSuccessStatusCode; }
@@ -99,7 +128,7 @@ namespace Tests
         {
             Directory.CreateDirectory(to);
             foreach (var file in Directory.GetFiles(from))
-                File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
+                File.Copy(file, Path.Combine(to, Path.GetFileName(file)), true);
             foreach (var folder in Directory.GetDirectories(from))
                 CopyFolder(folder, Path.Combine(to, Path.GetFileName(folder)));
         }

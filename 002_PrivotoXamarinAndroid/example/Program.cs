@@ -53,7 +53,9 @@ namespace Example
 
             var bytes = File.ReadAllBytes(args[0]);
             var bitmap = BitmapFactoryHelper.DecodeByteArraySafe(bytes, 0, bytes.Length);
-            Console.WriteLine($"decoded {Path.GetFileName(args[0])}: {bitmap.Width}x{bitmap.Height}");
+            Console.WriteLine(bitmap == null
+                ? $"{Path.GetFileName(args[0])} is no image"
+                : $"decoded {Path.GetFileName(args[0])}: {bitmap.Width}x{bitmap.Height}");
         }
     }
 }

@@ -6,19 +6,19 @@ using MITANOR.Mvvm;
 
 namespace MITANOR.ViewModels
 {
-	class LatestViewModel : BaseMITANORViewModel<LatestModel>, ILatestViewModel
-	{
-		public override async Task UpdateModel()
-		{
-			Model.Preloader = true;
-			await Task.Run(() =>
-			{
-				Model.Pages = CaseDAO.GetLatestPages();
-			});
-			Model.Loaded = true;
-			Model.Preloader = false;
+    class LatestViewModel : BaseMITANORViewModel<LatestModel>, ILatestViewModel
+    {
+        public override async Task UpdateModel()
+        {
+            Model.Preloader = true;
+            await Task.Run(() =>
+            {
+                Model.Pages = CaseDAO.GetLatestPages();
+            });
+            Model.Loaded = true;
+            Model.Preloader = false;
 
-			await base.UpdateModel();
-		}
-	}
+            await base.UpdateModel();
+        }
+    }
 }

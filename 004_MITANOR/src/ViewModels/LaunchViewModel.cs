@@ -17,7 +17,7 @@ namespace MITANOR.ViewModels
     class LaunchViewModel : BaseViewModel<LaunchModel>
     {
         #region "private fields"        
-        // The content server; MITANOR_CMS_URL points it elsewhere, e.g. at a server on this machine.
+        // The content server's address; the MITANOR_CMS_URL setting replaces it.
         private static readonly string adres = Environment.GetEnvironmentVariable("MITANOR_CMS_URL") ?? "https://cms.hospital.example/";
 
         private Rootobject rootObject;

@@ -10,23 +10,23 @@ using Privoto.Xamarin.Mvvm;
 
 namespace MITANOR.ViewModels
 {
-	class SearchViewModel : BaseViewModel, ISearchViewModel
-	{
-		public List<CaseItem> Search(string text)
-		{
-			return CaseDAO.GetCases()
-				.Where(c => Holds(c.Title, text) || CaseItem.StringToArray(c.Tags).Any(tag => Holds(tag, text)))
-				.ToList();
-		}
+    class SearchViewModel : BaseViewModel, ISearchViewModel
+    {
+        public List<CaseItem> Search(string text)
+        {
+            return CaseDAO.GetCases()
+                .Where(c => Holds(c.Title, text) || CaseItem.StringToArray(c.Tags).Any(tag => Holds(tag, text)))
+                .ToList();
+        }
 
-		public Task OpenCase(int idCase)
-		{
-			return Navigation.PushAsync(new CaseView(idCase), false);
-		}
+        public Task OpenCase(int idCase)
+        {
+            return Navigation.PushAsync(new CaseView(idCase), false);
+        }
 
-		private static bool Holds(string value, string text)
-		{
-			return value.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0;
-		}
-	}
+        private static bool Holds(string value, string text)
+        {
+            return value.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0;
+        }
+    }
 }
