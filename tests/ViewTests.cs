@@ -140,18 +140,24 @@ namespace Tests
         [Fact]
         public void DragsTheImageCannotPanTurnItInsideTheImages()
         {
+            Phone.OnMainThread(() => items[1].DrawMarkers = true);
             Drag(-300);
             Assert.Equal(1, element.SelectedIndex);
             Drag(-300);
             Assert.Equal(1, element.SelectedIndex);
+
+            // Zoomed, the image pans up to its border, where a drag turns it; the unzoomed image
+            // it turned to turns either way again.
+            Pinch(10);
+            var zoomed = Marker(1, 0).LastPositionX;
+            Drag(-300);
+            Assert.Equal(1, element.SelectedIndex);
+            Assert.Equal(zoomed - 300, Marker(1, 0).LastPositionX, 0);
+            Drag(100000);
             Drag(300);
             Assert.Equal(0, element.SelectedIndex);
-
-            Pinch(10);
-            var zoomed = Marker(0, 0).LastPositionX;
             Drag(-300);
-            Assert.Equal(0, element.SelectedIndex);
-            Assert.Equal(zoomed - 300, Marker(0, 0).LastPositionX, 0);
+            Assert.Equal(1, element.SelectedIndex);
         }
 
         [Fact]
