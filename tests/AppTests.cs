@@ -178,9 +178,39 @@ namespace Tests
                 ConnectivityManager.NetworkAvailable = false;
                 Resume(activity);
                 Assert.NotNull(Db.GetCaseItem(3));
+                // Online, but the server can't be reached: the same.
                 ConnectivityManager.NetworkAvailable = true;
+                Phone.StopServer();
+                try
+                {
+                    Resume(activity);
+                }
+                finally
+                {
+                    Phone.StartServer();
+                }
+                Assert.NotNull(Db.GetCaseItem(3));
                 Resume(activity);
                 Assert.Null(Db.GetCaseItem(3));
+
+                // A launch page shown again after it went syncs again, images and all.
+                var launch = new LaunchView(MainActivity.App);
+                EditContent((content, removed) =>
+                {
+                    Case(content, 3)["is_deleted"] = false;
+                    Case(content, 3)["title"] = "Case 3";
+                    Case(content, 3)["last_change"] = "2026-06-01 08:00:00";
+                });
+                Phone.OnMainThread(() => MainActivity.App.MainPage = launch);
+                Assert.Empty(Db.GetUndownloadedImageItems());
+                EditContent((content, removed) =>
+                {
+                    Case(content, 12)["treatment"] = "Second update.";
+                    Case(content, 12)["last_change"] = "2026-07-01 08:00:00";
+                });
+                Phone.OnMainThread(() => MainActivity.App.MainPage = launch);
+                Assert.IsType<RootPage>(MainActivity.App.MainPage);
+                Assert.Equal("Second update.", Db.GetCaseItem(12).Treatment);
             }
             finally
             {

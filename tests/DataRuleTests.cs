@@ -49,6 +49,7 @@ namespace Tests
             {
                 Assert.Equal(new[] { "Case 100", "Case 12", "Case 3" }, CaseDAO.GetCaseCellsByDiagnosisId(900).Select(c => c.Title));
                 Assert.Equal(904, CaseDAO.GetLatestPages().Single().IdCase);
+                Assert.Equal(900, Db.GetCaseItemByDiagnosisId(900).IdDiagnosis);
             });
         }
 

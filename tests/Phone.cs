@@ -21,7 +21,9 @@ namespace Tests
     static class Phone
     {
         public static readonly string Content;
-        static readonly Process server;
+        static readonly string serverStart;
+        static readonly string url;
+        static Process server;
         static Device.Screen screen;
 
         static Phone()
@@ -35,18 +37,14 @@ namespace Tests
             listener.Stop();
             var configuration = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar)).Parent.Name;
             var cms = Path.Combine(repo, "stubs", "Cms", "bin", configuration, "net10.0", "Cms.dll");
-            server = Process.Start(new ProcessStartInfo("dotnet", $"\"{cms}\" --urls http://127.0.0.1:{port} --content \"{Path.Combine(Content, "content")}\"") { RedirectStandardOutput = true });
-            server.OutputDataReceived += (sender, e) => { };
-            server.BeginOutputReadLine();
+            serverStart = $"\"{cms}\" --urls http://127.0.0.1:{port} --content \"{Path.Combine(Content, "content")}\"";
+            url = $"http://127.0.0.1:{port}/";
+            StartServer();
             AppDomain.CurrentDomain.ProcessExit += (sender, e) =>
             {
                 server.Kill();
                 Directory.Delete(Content, true);
             };
-            var url = $"http://127.0.0.1:{port}/";
-            using (var client = new HttpClient())
-                for (int i = 0; i < 100 && !Answers(client, url); i++)
-                    Thread.Sleep(200);
 
             Environment.SetEnvironmentVariable("MITANOR_CMS_URL", url);
             Directory.CreateDirectory(Path.Combine(Content, "phone", "Documents"));
@@ -60,6 +58,23 @@ namespace Tests
         public static string ContentFile(string name) => Path.Combine(Content, "content", name);
 
         public static string PhoneFile(string name) => Path.Combine(Content, "phone", "Documents", name);
+
+        /// <summary>Starts the content server and waits until it answers.</summary>
+        public static void StartServer()
+        {
+            server = Process.Start(new ProcessStartInfo("dotnet", serverStart) { RedirectStandardOutput = true });
+            server.OutputDataReceived += (sender, e) => { };
+            server.BeginOutputReadLine();
+            using (var client = new HttpClient())
+                for (int i = 0; i < 100 && !Answers(client, url); i++)
+                    Thread.Sleep(200);
+        }
+
+        public static void StopServer()
+        {
+            server.Kill();
+            server.WaitForExit();
+        }
 
         /// <summary>Puts the server's content back as the repository has it.</summary>
         public static void RestoreContent() => CopyFolder(Path.Combine(Repo(), "stubs", "Cms", "content"), Path.Combine(Content, "content"));

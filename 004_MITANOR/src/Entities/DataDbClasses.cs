@@ -205,9 +205,8 @@ namespace MITANOR.Entities
         {
             lock (database)
             {
-                // The query is lazy, so it runs when the caller enumerates it, after the lock has
-                // been released.
-                return database.Table<CommentItem>().Where(x => x.IdImage == id);
+                // ToList runs the query inside the lock.
+                return database.Table<CommentItem>().Where(x => x.IdImage == id).ToList();
             }
         }
         
@@ -261,8 +260,8 @@ namespace MITANOR.Entities
         {
             lock (database)
             {
-                // Lazy like the comment query: it runs outside the lock when enumerated.
-                return database.Table<MarkerItem>().Where(x => x.IdImage == id);
+                // Run inside the lock like the comment query.
+                return database.Table<MarkerItem>().Where(x => x.IdImage == id).ToList();
             }
         }
 
@@ -279,13 +278,13 @@ namespace MITANOR.Entities
         }
 
         /// <summary>
-        /// Looks up by primary key IdCase, so the id passed here is matched against IdCase.
+        /// The first case whose IdDiagnosis is the id passed here; null when no case has it.
         /// </summary>
         public CaseItem GetCaseItemByDiagnosisId(int id)
         {
             lock (database)
             {
-                return database.Find<CaseItem>(id);
+                return database.Find<CaseItem>(x => x.IdDiagnosis == id);
             }
         }
 
@@ -311,8 +310,8 @@ namespace MITANOR.Entities
         {
             lock (database)
             {
-                // Lazy query, run outside the lock when enumerated.
-                return database.Table<CaseItem>().Where(x => x.IdDiagnosis == id);
+                // Run inside the lock like the comment query.
+                return database.Table<CaseItem>().Where(x => x.IdDiagnosis == id).ToList();
             }
         }
 

@@ -19,11 +19,13 @@ namespace MITANOR.ViewModels
             {
                 Model.FavouritesCases = CaseDAO.GetFavouritesCaseCells();
 
-                // IsNotEmpty is only ever set to true here, never reset, so it keeps a true value
-                // from an earlier load.
                 if (Model.FavouritesCases.Count() > 0)
                 {
                     Model.IsNotEmpty = true;
+                }
+                else
+                {
+                    Model.IsNotEmpty = false;
                 }
             });
 

@@ -30,7 +30,8 @@ namespace MITANOR.ViewModels
 
         #region "private objects"
         private DataBase db = DataBase.Instance;
-        private HttpClient client = new HttpClient();
+        // The timeout is set here, as it can't be changed once the client sent a request.
+        private HttpClient client = new HttpClient { Timeout = TimeSpan.FromMinutes(5) };
         IImageResizer resizer = DependencyService.Get<IImageResizer>();
         ISaveAndLoad fileIO = DependencyService.Get<ISaveAndLoad>();
         INetworkConnection networkConnection = DependencyService.Get<INetworkConnection>();
@@ -45,6 +46,8 @@ namespace MITANOR.ViewModels
         public override async void OnAppearing()
         {
             base.OnAppearing();
+            // A fresh token source, since the last disappearing cancelled the one before.
+            cts = new CancellationTokenSource();
             await Launch();
         }
 
@@ -77,7 +80,6 @@ namespace MITANOR.ViewModels
             // offline.
             if (connected)
             {
-                client.Timeout = TimeSpan.FromMinutes(5);
                 // The database update and image download block, so they run on a worker thread.
                 // Images are skipped if cancelled mid-update.
                 await Task.Run(() =>
@@ -111,12 +113,19 @@ namespace MITANOR.ViewModels
 
         private async Task<bool> LoadContent()
         {            
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             string lastUpdate = db.GetLastUpdate();
             // Without a stored last update the request asks for full content; with one it asks
             // only for changes since then.
             string jsonPostData = CreateRequestJson(lastUpdate);
-            var response = await client.PostAsync(adres + "api/GetCases", new StringContent(jsonPostData, Encoding.UTF8));
+            HttpResponseMessage response = null;
+            try
+            {
+                response = await client.PostAsync(adres + "api/GetCases", new StringContent(jsonPostData, Encoding.UTF8));
+            }
+            // An unreachable server or a request that timed out leaves no response.
+            catch (HttpRequestException) { }
+            catch (TaskCanceledException) { }
             if (response != null && response.IsSuccessStatusCode)
             {
                 string responseBody = await response.Content.ReadAsStringAsync();
@@ -212,7 +221,10 @@ namespace MITANOR.ViewModels
                 // image.
                 fileIO.SaveImage(id.ToString() + "m", resizedData);
                 ImageDAO.SetImageDownloaded(pImageItem);
-                Model.CurrentImage += 1;
+                lock (Model)
+                {
+                    Model.CurrentImage += 1;
+                }
             }
         }
 

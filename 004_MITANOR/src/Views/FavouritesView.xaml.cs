@@ -42,12 +42,18 @@ namespace MITANOR.Views
 		}
 
 		/// <summary>
-		/// The selection is never cleared, so tapping the same row again raises no event; a null
-		/// selection would throw here.
+		/// The selection is cleared, so the same row can be tapped again; the cleared selection
+		/// raises this with null, which opens nothing.
 		/// </summary>
 		async private void ItemSelected(object sender, SelectedItemChangedEventArgs e)
 		{
+			if (e.SelectedItem == null)
+			{
+				return;
+			}
+
 			int idCase = (e.SelectedItem as FavouritesCaseCellData).IdCase;
+			((ListView)sender).SelectedItem = null;
 
 			await (Navigation.PushAsync(new CaseView(idCase), false));
 		}
