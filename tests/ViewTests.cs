@@ -33,7 +33,7 @@ namespace Tests
             Phone.PrepareLooper();
             items = new[]
             {
-                Item(1, 800, 600, ("A", 0.3f, 0.4f), ("B", 0.7f, 0.6f)),
+                Item(1, 800, 600, ("A", 0.3f, 0.4f), ("B", 0.7f, 0.6f), ("", 0.5f, 0.8f)),
                 Item(2, 600, 800, ("A long title for a marker that has to wrap onto several rows of its box", 0.5f, 0.5f)),
             };
             element = new ZoomImage { ItemsSource = items, SelectedIndex = 0 };
@@ -102,6 +102,8 @@ namespace Tests
             Assert.False(Marker(0, 0).Active);
             Touch(5, 5);
             Assert.DoesNotContain(items[0].MarkersSource, m => m.Active);
+            Tap(Marker(0, 2));
+            Assert.True(Marker(0, 2).Active);
 
             Tap(Marker(0, 1));
             Phone.OnMainThread(() => items[0].DrawMarkers = false);
@@ -118,6 +120,21 @@ namespace Tests
             Pinch(10);
             Assert.True(view.IsZoomed);
             Assert.Equal(20, Spread / fitted, 2);
+
+            // A full image set while its preview decodes keeps its size: zoomed a little, it
+            // ends above the bottom of the view.
+            Phone.OnMainThread(async () =>
+            {
+                _ = view.SetImage(items[0].ImageData);
+                System.Threading.Thread.Sleep(300);
+                await view.SetImagePreview(items[0].ImageDataPreview);
+            });
+            Pinch(1.2f);
+            var frame = Bitmap.CreateBitmap(720, 1280, Bitmap.Config.Argb8888);
+            view.Draw(new Canvas(frame));
+            var png = new MemoryStream();
+            frame.Compress(Bitmap.CompressFormat.Png, 100, png);
+            Assert.Equal(0, SKBitmap.Decode(png.ToArray()).GetPixel(360, 1100).Alpha);
         }
 
         [Fact]
@@ -208,6 +225,7 @@ namespace Tests
 
             Assert.Equal(1, EImageRenderer.CalculateInSampleSize(Bitmap.CreateBitmap(100, 80, Bitmap.Config.Argb8888), 500, 500));
             Assert.Equal(4, EImageRenderer.CalculateInSampleSize(Bitmap.CreateBitmap(4000, 3000, Bitmap.Config.Argb8888), 500, 500));
+            Assert.Equal(2, EImageRenderer.CalculateInSampleSize(Bitmap.CreateBitmap(4000, 1000, Bitmap.Config.Argb8888), 1000, 250));
         }
     }
 }

@@ -181,9 +181,8 @@ namespace MITANOR.Droid.Controls
 			{
                 var bitmap = await BitmapFactoryHelper.DecodeByteArrayAsyncSafe(source, 0, source.Length);
 				this._image = new BitmapDrawable(this.Resources, bitmap);
-				// Both image setters write the shared intrinsicWidth/intrinsicHeight. Whichever
-				// decode finishes last defines the geometry used for panning, clamping and marker
-				// placement.
+				// The full image's size is the geometry used for panning, clamping and marker
+				// placement; a preview still decoding when it is set does not replace it.
 				intrinsicWidth = _image.IntrinsicWidth;
 				intrinsicHeight = _image.IntrinsicHeight;
 				_image.SetBounds(0, 0, intrinsicWidth, intrinsicHeight);
@@ -203,13 +202,22 @@ namespace MITANOR.Droid.Controls
         {
             if (sourcePreview != null)
             {
+                // A full image set while the preview decodes keeps its own size and scale.
+                var image = this._image;
                 var bitmap = await BitmapFactoryHelper.DecodeByteArrayAsyncSafe(sourcePreview, 0, sourcePreview.Length);
                 this._imagePreview = new BitmapDrawable(this.Resources, bitmap);
-                intrinsicWidth = _imagePreview.IntrinsicWidth;
-                intrinsicHeight = _imagePreview.IntrinsicHeight;
+                if (this._image == image)
+                {
+                    intrinsicWidth = _imagePreview.IntrinsicWidth;
+                    intrinsicHeight = _imagePreview.IntrinsicHeight;
+                }
                 _imagePreview.SetBounds(0, 0, _imagePreview.IntrinsicWidth, _imagePreview.IntrinsicHeight);
 
 				SetPreviewScaleFactor(ActualWidth, Height);
+				if (this._image != image)
+				{
+					SetScaleFactor(ActualWidth, Height);
+				}
             }
             else if (this._imagePreview != null)
             {
@@ -733,6 +741,11 @@ namespace MITANOR.Droid.Controls
                 if (buffer != "")
 				{
 					rowsToDraw.Add(this.MakeToDraw(buffer));
+				}
+				// A title without words has no label to draw.
+				if (rowsToDraw.Count == 0)
+				{
+					return;
 				}
 
                 //signle line max width

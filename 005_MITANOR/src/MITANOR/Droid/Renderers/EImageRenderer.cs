@@ -36,14 +36,14 @@ namespace MITANOR.Droid.Renderers
             float height = bitmap.Height;
 
             double inSampleSize = 1;
-            if (width > reqHeight || height > reqWidth)
+            if (width > reqWidth || height > reqHeight)
             {
 
-                // Example: a 4000x3000 bitmap with 500x500 requested gives 2000 and 1500, and the
-                // loop stops at 4 because 2000/4 is not above 500. The result is always a power of
-                // two, at least 1.
-                var heightRatio = (int)(width / 2);
-                var widthRatio = (int)(height / 2);
+                // Example: a 4000x3000 bitmap with 500x500 requested gives halves of 2000 wide and
+                // 1500 high, and the loop stops at 4 because 1500/4 is not above 500. The result
+                // is always a power of two, at least 1.
+                var heightRatio = (int)(height / 2);
+                var widthRatio = (int)(width / 2);
 
                 // Keep doubling the sample size while both halved dimensions stay above the requested ones.
                 while (heightRatio / inSampleSize > reqHeight
