@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
 using Android.Graphics;
@@ -112,6 +113,23 @@ namespace Tests
             Assert.Equal(3, navigation.StackDepth);
             ((BaseViewModel)pages[2].ViewModel).NavigateBackHome.Execute(null);
             Assert.Same(pages[0], navigation.Navigation.NavigationStack.Single());
+
+            // On the phone's main thread, where the platform's pop ends: the main thread stays
+            // free to end it.
+            navigation.PushAsync(pages[1]).Wait();
+            ((INavigationPageController)navigation).PopRequested += (sender, e) =>
+            {
+                var popped = new TaskCompletionSource<bool>();
+                e.Task = popped.Task;
+                Xamarin.Forms.Device.BeginInvokeOnMainThread(() => popped.SetResult(true));
+            };
+            var mainThread = Task.Run(() =>
+            {
+                Phone.PrepareLooper();
+                Phone.OnMainThread(() => ((BaseViewModel)pages[1].ViewModel).NavigateBack.Execute(null));
+            });
+            Assert.True(mainThread.Wait(5000));
+            Assert.Equal(1, navigation.StackDepth);
         }
     }
 }

@@ -66,15 +66,15 @@ namespace Privoto.Xamarin.Mvvm
             }
         }
 
-        protected virtual void OnNavigateBack()
+        protected virtual async void OnNavigateBack()
         {
-            // Blocks until the pop finishes, as the command callback is synchronous.
-            Navigation.PopAsync().Wait();
+            // Awaits the pop, which ends on the UI thread that runs the command.
+            await Navigation.PopAsync();
         }
 
-        protected virtual void OnNavigateBackModal()
+        protected virtual async void OnNavigateBackModal()
         {
-            Navigation.PopModalAsync().Wait();
+            await Navigation.PopModalAsync();
         }
 
         protected virtual bool CanNavigateBack()
