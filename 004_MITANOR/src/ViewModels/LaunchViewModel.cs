@@ -113,7 +113,7 @@ namespace MITANOR.ViewModels
 
         private async Task<bool> LoadContent()
         {            
-            using HttpClient client = new HttpClient();
+            HttpClient client = new HttpClient();
             string lastUpdate = db.GetLastUpdate();
             // Without a stored last update the request asks for full content; with one it asks
             // only for changes since then.
