@@ -91,6 +91,16 @@ namespace Tests
             new MotionEvent(MotionEventActions.Move, new PointF(360 + dx, 640)),
             new MotionEvent(MotionEventActions.Up, new PointF(360 + dx, 640)));
 
+        /// <summary>The view as drawn on a screen-sized frame.</summary>
+        SKBitmap Drawn()
+        {
+            var frame = Bitmap.CreateBitmap(720, 1280, Bitmap.Config.Argb8888);
+            view.Draw(new Canvas(frame));
+            var png = new MemoryStream();
+            frame.Compress(Bitmap.CompressFormat.Png, 100, png);
+            return SKBitmap.Decode(png.ToArray());
+        }
+
         float Spread => Marker(0, 1).LastPositionX - Marker(0, 0).LastPositionX;
 
         [Fact]
@@ -130,11 +140,7 @@ namespace Tests
                 await view.SetImagePreview(items[0].ImageDataPreview);
             });
             Pinch(1.2f);
-            var frame = Bitmap.CreateBitmap(720, 1280, Bitmap.Config.Argb8888);
-            view.Draw(new Canvas(frame));
-            var png = new MemoryStream();
-            frame.Compress(Bitmap.CompressFormat.Png, 100, png);
-            Assert.Equal(0, SKBitmap.Decode(png.ToArray()).GetPixel(360, 1100).Alpha);
+            Assert.Equal(0, Drawn().GetPixel(360, 1100).Alpha);
         }
 
         [Fact]
@@ -188,11 +194,7 @@ namespace Tests
             Tap(Marker(1, 0));
             Assert.True(Marker(1, 0).Active);
 
-            var frame = Bitmap.CreateBitmap(720, 1280, Bitmap.Config.Argb8888);
-            view.Draw(new Canvas(frame));
-            var png = new MemoryStream();
-            frame.Compress(Bitmap.CompressFormat.Png, 100, png);
-            var pixels = SKBitmap.Decode(png.ToArray());
+            var pixels = Drawn();
             var box = (from x in Enumerable.Range(0, 720) from y in Enumerable.Range(0, 1280)
                        where pixels.GetPixel(x, y) == SKColors.Black select (x, y)).ToList();
             Assert.InRange(box.Max(p => p.x), 0, 709);
