@@ -77,7 +77,7 @@ namespace MITANOR.DAOs
 				if (imageData != null)
 					source = ImageSource.FromStream(() => new MemoryStream(imageData));
 
-				CarouselCaseItem page = new CarouselCaseItem { Title = item.Title, IdCase = item.IdCase, CaseDescriptiom = item.ClinicalHistory, ImageData = source };
+				CarouselCaseItem page = new CarouselCaseItem { Title = item.Title, IdCase = item.IdCase, CaseDescription = item.ClinicalHistory, ImageData = source };
 				pages.Add(page);
 			}	
 			// Only the newest case is kept: at most one page, or an empty list when there are no

@@ -511,13 +511,13 @@ namespace MITANOR.Entities
         /// <summary>
         /// Sets the flag on the caller's object as well as in its row.
         /// </summary>
-        public void SetImageDownloaded(ImageItem ii)
+        public void SetImageDownloaded(ImageItem item)
         {
-            ii.IsDownloaded = 1;
+            item.IsDownloaded = 1;
             
             lock (database)
             {
-                database.Update(ii);
+                database.Update(item);
             }
         }
 

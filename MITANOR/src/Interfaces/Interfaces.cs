@@ -32,7 +32,7 @@ namespace MITANOR.Interfaces
 	{
 		bool IsConnected { get; }
 
-		void CheckNetworkConnetcion();
+		void CheckNetworkConnection();
 	}
 
 	public interface ILatestViewModel : IBaseViewModel

@@ -81,7 +81,7 @@ namespace MITANOR.Models
 
 		public string Title { get; set; }
 
-		public string CaseDescriptiom { get; set; }
+		public string CaseDescription { get; set; }
 
 		public Xamarin.Forms.ImageSource ImageData { get; set; }
 	}

@@ -66,7 +66,7 @@ namespace MITANOR.ViewModels
         public async Task Launch()
         {
             // Refreshes the connection state before IsConnected is read.
-            networkConnection.CheckNetworkConnetcion();
+            networkConnection.CheckNetworkConnection();
 
             Model.IsIndicatorRunning = true;
             bool connected = networkConnection.IsConnected;

@@ -36,16 +36,15 @@ namespace MITANOR.Views
 
 
 		/// <summary>
-		/// The name idCase here holds the current page's image id, passed to ZoomView after the
-		/// case id.
+		/// Opens ZoomView on the case's images at the carousel's current image.
 		/// </summary>
 		private async void Tapped (object sender, EventArgs e)
 		{
 			if(CanNavigate())
 			{
 				// Push ZoomView
-				int idCase = (ViewModel as CaseViewModel).Model.CurrentPage.IdImage;
-				await Navigation.PushAsync(new ZoomView((ViewModel as CaseViewModel).IdCase,idCase,ImageType.All), false);
+				int idImage = (ViewModel as CaseViewModel).Model.CurrentPage.IdImage;
+				await Navigation.PushAsync(new ZoomView((ViewModel as CaseViewModel).IdCase,idImage,ImageType.All), false);
 			}
 		}
 

@@ -10,13 +10,13 @@ namespace MITANOR.Views
         /// Stores the case, image and image type on the model before any update runs, so the zoom
         /// view model loads against these values.
         /// </summary>
-        public ZoomView(int caseId, int pId, string imageType)
+        public ZoomView(int caseId, int imageId, string imageType)
             : base(new ZoomViewModel())
         {
             this.InitializeComponent();
 
             (ViewModel as ZoomViewModel).Model.CaseId = caseId;
-            (ViewModel as ZoomViewModel).Model.ImageId = pId;
+            (ViewModel as ZoomViewModel).Model.ImageId = imageId;
             (ViewModel as ZoomViewModel).Model.ImageType = imageType;
 
             ZoomImage.SelectedIndexChanged += ZoomView_SelectedIndexChanged;

@@ -77,7 +77,7 @@ namespace MITANOR.Droid.Controls
 		/// The height of one text row is the scaled font size, truncated to whole pixels, plus
 		/// textMargin.
 		/// </summary>
-		private int textSizeWyhMargin => ((int)(FONT_SIZE * Resources.DisplayMetrics.ScaledDensity) + textMargin);
+		private int textSizeWithMargin => ((int)(FONT_SIZE * Resources.DisplayMetrics.ScaledDensity) + textMargin);
 		public int ImageMargin => (int)(IMAGE_MARGIN * Resources.DisplayMetrics.ScaledDensity);
 		/// <summary>
 		/// In the unzoomed state the renderer has side padding, so the usable width is reduced by
@@ -114,7 +114,7 @@ namespace MITANOR.Droid.Controls
 			_activeMarker = ContextCompat.GetDrawable(Context, Resource.Drawable.active_marker);
 			_activeMarker.SetBounds(0, 0, _marker.IntrinsicWidth, _marker.IntrinsicHeight);
 
-			_scaleDetector = new ScaleGestureDetector(context, new MyScaleListener(this));
+			_scaleDetector = new ScaleGestureDetector(context, new ScaleListener(this));
 		}
 
 		public ZoomableImageView(Context context, View renderer) : this(context)
@@ -591,11 +591,11 @@ namespace MITANOR.Droid.Controls
 		/// <summary>
 		/// Scale listener.
 		/// </summary>
-		class MyScaleListener : ScaleGestureDetector.SimpleOnScaleGestureListener
+		class ScaleListener : ScaleGestureDetector.SimpleOnScaleGestureListener
 		{
 			private readonly ZoomableImageView _view;
 
-			public MyScaleListener(ZoomableImageView view)
+			public ScaleListener(ZoomableImageView view)
 			{
 				_view = view;
 			}
@@ -713,7 +713,7 @@ namespace MITANOR.Droid.Controls
 				this.sumOfPartHeight = 0;
 
 				string[] words = this.activeMarker.Title.Split(' ');
-				Rect mesuredText = new Rect();
+				Rect measuredText = new Rect();
 				string buffer = "";
 				// Greedy word wrap. Words are appended while the row still fits inside
 				// ActualWidth. A word that does not fit starts a new row, and a single word wider
@@ -721,9 +721,9 @@ namespace MITANOR.Droid.Controls
 				foreach(string word in words)
 				{
 					string predicted_Str = buffer != "" ? buffer + " " + word : word;
-					this.text.GetTextBounds(predicted_Str, 0, predicted_Str.Length, mesuredText);
+					this.text.GetTextBounds(predicted_Str, 0, predicted_Str.Length, measuredText);
 
-                    if (imgMarkerPosX + mesuredText.Width() + margin < this.ActualWidth)
+                    if (imgMarkerPosX + measuredText.Width() + margin < this.ActualWidth)
 					{
 						buffer += buffer != "" ? " " + word : word;
 					}
@@ -748,7 +748,7 @@ namespace MITANOR.Droid.Controls
 					return;
 				}
 
-                //signle line max width
+                //single line max width
                 int max_w = rowsToDraw.Max(q => q.Item2.Right);
 				int height = rowsToDraw.Sum(q => q.Item2.Bottom);
                 //imgMarkerPosX should contains all scaled content of marker
@@ -778,7 +778,7 @@ namespace MITANOR.Droid.Controls
 					// Each row is drawn at a fixed baseline offset inside the current translation,
 					// and the translation then steps down by one line height.
 					canvas.DrawText(str.Item1, 0, margin + textMargin*2, this.text);
-					canvas.Translate(0, this.textSizeWyhMargin);
+					canvas.Translate(0, this.textSizeWithMargin);
 				}
 				canvas.Restore();
 			}
@@ -790,14 +790,14 @@ namespace MITANOR.Droid.Controls
 			this.text.GetTextBounds(str, 0, str.Length, retRect);
 			var height = retRect.Height();
 
-			this.sumOfPartHeight += textSizeWyhMargin;
+			this.sumOfPartHeight += textSizeWithMargin;
 
 			// Top and Bottom are both set to the line height, so Bottom carries the row height.
 			// Right keeps the measured text width and is used for the box width.
-			retRect.Top = this.textSizeWyhMargin;
-			retRect.Bottom = this.textSizeWyhMargin;
+			retRect.Top = this.textSizeWithMargin;
+			retRect.Bottom = this.textSizeWithMargin;
 
-			return new Tuple<string, Rect, int>(item1: str, item2: retRect, item3: this.textSizeWyhMargin);
+			return new Tuple<string, Rect, int>(item1: str, item2: retRect, item3: this.textSizeWithMargin);
 		}
 
 		private int GetWordWidth(string word)

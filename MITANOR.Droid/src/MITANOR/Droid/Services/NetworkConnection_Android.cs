@@ -12,7 +12,7 @@ namespace MITANOR.Droid.Services
 	{
 		public bool IsConnected { get; private set; }
 
-		public void CheckNetworkConnetcion()
+		public void CheckNetworkConnection()
 		{
 			var manager = (ConnectivityManager)Android.App.Application.Context.GetSystemService(Context.ConnectivityService);
 			var info = manager.ActiveNetworkInfo;
