@@ -14,7 +14,7 @@ namespace MITANOR.Models
 
 		public string ClinicalHistory
 		{
-			set { base.SetProperty(ref clinicalHistory, value); }
+			set { SetProperty(ref clinicalHistory, value); }
 			get { return clinicalHistory; }
 		}
 	}

@@ -14,7 +14,7 @@ namespace MITANOR.Models
 
 		public string LearningPoints
 		{
-			set { base.SetProperty(ref learningPoints, value); }
+			set { SetProperty(ref learningPoints, value); }
 			get { return learningPoints; }
 		}
 	}

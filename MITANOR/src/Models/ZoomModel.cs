@@ -176,7 +176,7 @@ namespace MITANOR.Models
 
 		public bool Preloader
 		{
-			set { base.SetProperty<bool>(ref preloader, value); }
+			set { SetProperty(ref preloader, value); }
 			get { return preloader; }
 		}
 	}

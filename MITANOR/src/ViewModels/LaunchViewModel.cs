@@ -129,7 +129,7 @@ namespace MITANOR.ViewModels
             if (response != null && response.IsSuccessStatusCode)
             {
                 string responseBody = await response.Content.ReadAsStringAsync();
-                rootObject = await Task.Run<Rootobject>(() => JsonConvert.DeserializeObject<Rootobject>(responseBody));
+                rootObject = await Task.Run(() => JsonConvert.DeserializeObject<Rootobject>(responseBody));
                 return true;
             }
             else
@@ -276,8 +276,7 @@ namespace MITANOR.ViewModels
             {
                 // Images are fetched by id as .jpeg from the content server, using the shared
                 // client with its 5 minute timeout.
-                byte[] imageData = await client.GetByteArrayAsync(adres + "api/Uploads/" + idImage.ToString() + ".jpeg");
-                return imageData;
+                return await client.GetByteArrayAsync(adres + "api/Uploads/" + idImage.ToString() + ".jpeg");
             }
             catch (Exception ex)
             {

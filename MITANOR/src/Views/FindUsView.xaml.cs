@@ -7,9 +7,7 @@ namespace MITANOR.Views
 	using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
 
-	#pragma warning disable 1591
-
-	public partial class FindUsView : global::MITANOR.Mvvm.BaseMITANORView
+	public partial class FindUsView : BaseMITANORView
 	{	
 		/// <summary>
 		/// Each info page wraps its own model in an InfoViewModel, and the map launch in the tap

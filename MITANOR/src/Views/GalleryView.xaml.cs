@@ -8,9 +8,7 @@ namespace MITANOR.Views
 	using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
 
-	#pragma warning disable 1591
-
-	public partial class GalleryView : global::MITANOR.Mvvm.BaseMITANORView
+	public partial class GalleryView : BaseMITANORView
 	{	
 		/// <summary>
 		/// The case id and image type are set on the view model after the base constructor, and

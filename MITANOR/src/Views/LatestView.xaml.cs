@@ -7,15 +7,13 @@ namespace MITANOR.Views
 	using Xamarin.Forms;
 	using Xamarin.Forms.Xaml;
 	
-	#pragma warning disable 1591
-
-	public partial class LatestView : global::MITANOR.Mvvm.BaseMITANORView
+	public partial class LatestView : BaseMITANORView
 	{	
 		/// <summary>
 		/// The view model is resolved from the container as ILatestViewModel but cast to
 		/// LatestViewModel on click, so the registration must supply that concrete type.
 		/// </summary>
-		public LatestView() : base(App.Container.Resolve<MITANOR.Interfaces.ILatestViewModel>(null))
+		public LatestView() : base(App.Container.Resolve<MITANOR.Interfaces.ILatestViewModel>())
 		{
 			InitializeComponent ();
 		}

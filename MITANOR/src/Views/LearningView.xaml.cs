@@ -8,9 +8,7 @@ namespace MITANOR.Views
 	using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
 
-	#pragma warning disable 1591
-
-	public partial class LearningView : global::MITANOR.Mvvm.BaseMITANORView
+	public partial class LearningView : BaseMITANORView
 	{	
 		/// <summary>
 		/// The case id is set on the view model after construction, so it is only valid once the

@@ -6,8 +6,6 @@ namespace MITANOR.Views
 	using Xamarin.Forms;
 	using Xamarin.Forms.Xaml;
 
-	#pragma warning disable 1591
-
 	public partial class MenuPage : ContentPage
 	{	
 		/// <summary>

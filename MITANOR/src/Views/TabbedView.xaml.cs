@@ -5,8 +5,6 @@ namespace MITANOR.Views
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
 
-	#pragma warning disable 1591
-
 	public partial class TabbedView : TabbedPage
 	{
 		public TabbedView ()

@@ -7,9 +7,7 @@ namespace MITANOR.Views
 	using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
 
-	#pragma warning disable 1591
-
-	public partial class UsefulLinksView : global::MITANOR.Mvvm.BaseMITANORView
+	public partial class UsefulLinksView : BaseMITANORView
 	{	
 		public UsefulLinksView () : base(new InfoViewModel(new MITANOR.Models.UsefulLinksModel())) 
 		{

@@ -40,8 +40,7 @@ namespace MITANOR.Views
             {
                 // Each tap of the notes item flips ShowNotes, so the toolbar item acts as an
                 // on/off switch.
-                bool value = !(ViewModel as ZoomViewModel).Model.ShowNotes;
-                (ViewModel as ZoomViewModel).Model.ShowNotes = value;
+                (ViewModel as ZoomViewModel).Model.ShowNotes = !(ViewModel as ZoomViewModel).Model.ShowNotes;
             }
             else if (sender == ShowMarkers)
             {

@@ -125,7 +125,7 @@ namespace MITANOR.Droid.Controls
 
 		private void SetPadding()
 		{
-			this.renderer.SetPadding((ImageMargin), 0, (ImageMargin), 0);
+			this.renderer.SetPadding(ImageMargin, 0, ImageMargin, 0);
 		}
 
 		private void ResetPadding()
@@ -381,7 +381,7 @@ namespace MITANOR.Droid.Controls
                     }
 
 					// Only move if the ScaleGestureDetector isn't processing a gesture
-					_activePointerId = _activePointerId == -1 ? 0 : _activePointerId;
+					_activePointerId = _activePointerId == InvalidPointerId ? 0 : _activePointerId;
 					var pointerIndex = ev.FindPointerIndex(_activePointerId);
 					if (pointerIndex == -1)
 						return true;
@@ -672,8 +672,8 @@ namespace MITANOR.Droid.Controls
 
 				foreach (ImageMarker mark in this.markersSource)
 				{
-					float imgMarkerPosX = this.posX + (finalImageWidth * (float)mark.ProportionalX);
-					float imgMarkerPosY = this.posY + (finalImageHeight * (float)mark.ProportionalY);
+					float imgMarkerPosX = this.posX + (finalImageWidth * mark.ProportionalX);
+					float imgMarkerPosY = this.posY + (finalImageHeight * mark.ProportionalY);
 
                     canvas.Save();
 					// These positions are stored for the touch hit test in OnTouchEvent.
@@ -701,8 +701,8 @@ namespace MITANOR.Droid.Controls
 			{
 				// The label anchor sits one margin right of and below the marker's center. If the
 				// anchor is off-view, no label is drawn.
-				float imgMarkerPosX = this.posX + (this.intrinsicWidth * _scaleFactor) * (float)activeMarker.ProportionalX + margin;
-				float imgMarkerPosY = this.posY + (this.intrinsicHeight * _scaleFactor) * (float)activeMarker.ProportionalY + margin;
+				float imgMarkerPosX = this.posX + (this.intrinsicWidth * _scaleFactor) * activeMarker.ProportionalX + margin;
+				float imgMarkerPosY = this.posY + (this.intrinsicHeight * _scaleFactor) * activeMarker.ProportionalY + margin;
 				if (imgMarkerPosX < 0 || imgMarkerPosX > this.ActualWidth || imgMarkerPosY < 0 || imgMarkerPosY > this.Height)
                 {
                     return;

@@ -18,7 +18,7 @@ namespace prinoNix.Droid.Renderers
 		{
 			FastCell = fastCell;
 			FastCell.PrepareCell ();
-			IVisualElementRenderer view = Platform.CreateRendererWithContext(((ViewCell) fastCell).View, context);
+			IVisualElementRenderer view = Platform.CreateRendererWithContext(fastCell.View, context);
 			AddView(view.View);
 		}
 
@@ -38,7 +38,7 @@ namespace prinoNix.Droid.Renderers
 			// A zero last size means no layout has run yet; after that, layout reruns only when
 			// the view's size actually changes.
 			if (_lastSize.Equals (Size.Zero) || !_lastSize.Equals (size)) {
-				Layout<Xamarin.Forms.View> layout = ((ViewCell)FastCell).View as Layout<Xamarin.Forms.View>;
+				Layout<Xamarin.Forms.View> layout = FastCell.View as Layout<Xamarin.Forms.View>;
 				if (layout != null) {
 					layout.Layout (new Rectangle (0, 0, w, h));
 					layout.ForceLayout ();
