@@ -5,11 +5,11 @@ namespace MITANOR.Views
 {
     public partial class LaunchView : BaseMITANORView
     {
-        public LaunchView(App App) : base(new LaunchViewModel())
+        public LaunchView(App app) : base(new LaunchViewModel())
         {
             // The App instance reaches the view model only after loading.
             InitializeComponent();
-            (ViewModel as LaunchViewModel).App = App;
+            (ViewModel as LaunchViewModel).App = app;
         }
     }
 }

@@ -750,7 +750,6 @@ namespace MITANOR.Droid.Controls
 
                 //single line max width
                 int max_w = rowsToDraw.Max(q => q.Item2.Right);
-				int height = rowsToDraw.Sum(q => q.Item2.Bottom);
                 //imgMarkerPosX should contains all scaled content of marker
 				if (imgMarkerPosX + max_w > this.ActualWidth)
 				{
@@ -788,7 +787,6 @@ namespace MITANOR.Droid.Controls
 		{
 			var retRect = new Rect();
 			this.text.GetTextBounds(str, 0, str.Length, retRect);
-			var height = retRect.Height();
 
 			this.sumOfPartHeight += textSizeWithMargin;
 
